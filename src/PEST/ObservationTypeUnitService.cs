@@ -1,0 +1,20 @@
+using Velroren.Welnenex.AquaMod.Backbone.Services;
+using Velroren.Welnenex.AquaMod.Business.Model;
+using Velroren.Welnenex.AquaMod.I18n;
+using Velroren.Welnenex.AquaMod.Interface;
+
+namespace Velroren.Welnenex.AquaMod.Business.PEST
+{
+    public class ObservationTypeUnitService
+    {
+        /// <summary>
+        /// TargetType is not read, so every observation type gets the project's default length unit
+        /// description.
+        /// </summary>
+        public static string GetUnit(ObservationType TargetType)
+        {
+            Project project = (Project)ServiceManager.Services.Get<IProjectInformationService>().ProjectSettings;
+            return project.UnitSettings["Length"].DefaultUnit.Description;
+        }
+    }
+}
