@@ -24,7 +24,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
     using Velroren.Welnenex.AquaMod.Business.Plugins;
     using Evnevel.Business.Services.ApiInterface.SemanticModelInterface;
     using org.OpenMI.DevelopmentSupport;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System.Runtime.Remoting.Messaging;
     using System.Collections;
     using System.Drawing;
@@ -100,7 +100,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 
         protected override object GetClone()
         {
-            Microsoft.Practices.Unity.IUnityContainer PEContainer = (Microsoft.Practices.Unity.IUnityContainer)System.Runtime.Remoting.Messaging.CallContext.GetData("ContextContainer");
+            IUnityContainer PEContainer = (IUnityContainer)System.Runtime.Remoting.Messaging.CallContext.GetData("ContextContainer");
             ObservationsDataPlugin dataPlug = base.GetClone() as ObservationsDataPlugin;
             // A clone gets a new id and fresh action list, geometry updater and settings. These
             // fields are rebuilt instead of copied because they are not serialized, and the
@@ -208,7 +208,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 PropertyTable pt = (PropertyTable)((PropertyTable)obj.Value["/General"])["/General/Info"];
                 // Head targets are drawn orange and all other target types lime green. Failures
                 // while setting the colour are ignored.
-                if (m_targetType == ObservationType.HEAD)
+                if (m_targetType == ObservationType.Head)
                 {
                     pt[StringKey.Color] = Color.Orange;
                 }
@@ -375,7 +375,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 
         private ICellCenteredGrid GetCellCenteredGrid(Guid gridID)
         {
-            IIdentifiable gridObject = ((IModel)Container.GetService<IPluginManager>()).GetObjectById(NumericalGridId);
+            IIdentifiable gridObject = ((IModel)Container.GetService<IPluginManager>()).GetObjectById(NumericalGridId) as IIdentifiable;
             ICellCenteredGrid nuGrid = gridObject as ICellCenteredGrid;
             if (nuGrid == null)
             {
@@ -764,7 +764,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 }
                 else
                 {
-                    Persistence.Instance.DataPortal_Fetch(criteria.Id, this, out original);
+                    Persistence.Instance.DataPortal_Fetch(criteria.Id, this, ref original);
 
                     ObjectsCache.Instance().Add(this);
                 }

@@ -131,7 +131,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                     maxValue = 1d;
                                 }
 
-                                ppObj.AddParameter(pestParams.ParamType, PestRangeMethod.Manual, minValue, maxValue);
+                                ppObj.AddParameter(pestParams.ParamType, PestRangeMethod.ManuallySpecified, minValue, maxValue);
 
 
                             // Points are added before settings are initialized and before the

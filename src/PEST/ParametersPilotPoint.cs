@@ -1,6 +1,3 @@
-using Velroren.Welnenex.AquaMod.Backbone.Interfaces;
-using Velroren.Welnenex.AquaMod.Plugin.Measurement;
-using Velroren.Welnenex.AquaMod.Plugin.Track;
 using System;
 
 namespace Velroren.Welnenex.AquaMod.Business.PEST

@@ -2,11 +2,7 @@ using System;
 using System.Text;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.AquaMod.Backbone;
-using Velroren.Welnenex.AquaMod.Plugin;
-using Velroren.Welnenex.AquaMod.Backbone.Interfaces;
 using System.Data;
-using Velroren.Welnenex.AquaMod.Plugin.Track;
-using Velroren.Welnenex.AquaMod.Backbone.Framework;
 using Velroren.Welnenex.AquaMod.I18n;
 using System.Drawing;
 using Velroren.Welnenex.AquaMod.Business.Utils;
@@ -15,9 +11,6 @@ using System.Windows.Forms;
 using Velroren.Welnenex.AquaMod.Backbone.Services;
 using Velroren.Welnenex.AquaMod.Business.Model;
 using Velroren.Welnenex.AquaMod.Workflow;
-using Velroren.Welnenex.AquaMod.Workflow.Hosting;
-using Velroren.Welnenex.AquaMod.Workflow.WinForms;
-using Velroren.Welnenex.AquaMod.Business.Models.Workflow;
 
 namespace Velroren.Welnenex.AquaMod.Business.PEST
 {

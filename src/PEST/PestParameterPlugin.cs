@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Csla;
-using Csla.Data;
 using Csla.Validation;
 
 using Velroren.Welnenex.AquaMod.Backbone;
@@ -668,7 +667,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                     Persistence.Instance.ObjectFieldsCopy(o, this);
                 else
                 {
-                    Persistence.Instance.DataPortal_Fetch(criteria.Id, this, out o);
+                    Persistence.Instance.DataPortal_Fetch(criteria.Id, this, ref o);
                     ObjectsCache.Instance().Add(this);
                 }
                 // The action list is rebuilt after loading, because the fetched state does not
@@ -825,7 +824,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                                 {
                                                     if (Algorithms.PointInsidePolygon2D(point, polygon, (IMinMax)polygon))
                                                     {
-                                                        if (propertyZonePlugin.Method == DefinitionMethod.LowerUpperLimits)
+                                                        if (propertyZonePlugin.Method == DefinitionMethod.ZoneExtents)
                                                         {
                                                             if (propertyZonePlugin.UpperExtent is ISurface)//surface, surface
                                                             {
@@ -883,7 +882,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                                                 }
                                                             }
                                                         }
-                                                        else if (propertyZonePlugin.Method == DefinitionMethod.TopBottom)
+                                                        else if (propertyZonePlugin.Method == DefinitionMethod.ElevationSurfaces)
                                                         {
                                                             ISurface topSurface = GetTopSurface(propertyZonePlugin);
                                                             ISurface bottomSurface = GetBottomSurface(propertyZonePlugin);
@@ -916,7 +915,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                                     // case the point is placed at Z = 0.
                                                     double lowerExtent = 0;
                                                     double upperExtent = 0;
-                                                    if (propertyZonePlugin.Method == DefinitionMethod.LowerUpperLimits)
+                                                    if (propertyZonePlugin.Method == DefinitionMethod.ZoneExtents)
                                                     {
                                                         if (propertyZonePlugin.UpperExtent is ISurface)//surface, surface
                                                         {
@@ -935,7 +934,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                                             lowerExtent = (double)propertyZonePlugin.LowerExtent;
                                                         }
                                                     }
-                                                    else if (propertyZonePlugin.Method == DefinitionMethod.TopBottom)
+                                                    else if (propertyZonePlugin.Method == DefinitionMethod.ElevationSurfaces)
                                                     {
                                                         ISurface topSurface = GetTopSurface(propertyZonePlugin);
                                                         lowerExtent = GetBottomSurface(propertyZonePlugin).GetValue(centerX, centerY);

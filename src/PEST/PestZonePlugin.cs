@@ -1,11 +1,9 @@
 using Csla;
-using Csla.Validation;
 using Portal.Infrastructure.Interface;
 using Velroren.Welnenex.AquaMod.Backbone;
 using Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.AquaMod.Storage;
-using Velroren.Welnenex.AquaMod.Storage.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -129,7 +127,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 
         public PluginType Type
         {
-            get { return PluginType.Pest_Zone; }
+            get { return PluginType.PEST_OPTIMIZATION_ZONE; }
         }
         #endregion
 
@@ -272,7 +270,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 else
                 {
                     // Get the data from the database
-                    Persistence.Instance.DataPortal_Fetch(criteria.Id, this, out dataObj);
+                    Persistence.Instance.DataPortal_Fetch(criteria.Id, this, ref dataObj);
 
                     // add a copy of the data in the global cache
                     ObjectsCache.Instance().Add(this);

@@ -397,7 +397,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 		{
 			get
 			{
-				return PluginType.ELT_PestPPoint;
+				return PluginType.PilotPoint;
 			}
 		}
 

@@ -13,9 +13,6 @@ using Velroren.Welnenex.Geometry3D;
 using Velroren.Welnenex.AquaMod.Backbone.EventBroker;
 using Velroren.Welnenex.AquaMod.Business.GeoProcess;
 using Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin;
-using Velroren.Welnenex.AquaMod.Business.CreateFiniteElementMesh;
-using Velroren.Welnenex.AquaMod.Business.Plugins.StructQuad;
-using Velroren.Welnenex.AquaMod.Business.Plugins.BasementZone;
 using Velroren.Welnenex.AquaMod.I18n;
 using Velroren.Welnenex.AquaMod.Workflow;
 using WH.Common;
@@ -77,7 +74,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         // ProcessRawData fails.
         switch (dm)
         {
-          case DefinitionMethod.INPUT_STRUCTURE_SURFACES:
+          case DefinitionMethod.ElevationSurfaces:
             IList<Guid> zones = ((PropertyZonePlugin)m_propertyZone).StructZones;
             if (zones.Count > 0)
             {
@@ -85,7 +82,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
               m_sourceBoundary = zone0.Boundary;              
             }
             break;
-          case DefinitionMethod.INPUT_A_CONSTANT:
+          case DefinitionMethod.ZoneExtents:
             break;
         }
         m_path = ServiceManager.Services.Get<IProjectInformationService>().ProjectSettings.DataRepository;
@@ -407,7 +404,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
       PropertyZonePlugin zone = (PropertyZonePlugin)m_propertyZone;      
       double top=0;
       double bottom=0;
-      if (zone.Method == DefinitionMethod.INPUT_A_CONSTANT)         
+      if (zone.Method == DefinitionMethod.ZoneExtents)         
       {
           if (zone.UpperExtent is ISurface){
               top = ((ISurface)zone.UpperExtent).GetValue(x, y);
@@ -422,7 +419,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
           }
 
       }
-      else if (zone.Method == DefinitionMethod.INPUT_STRUCTURE_SURFACES)                       
+      else if (zone.Method == DefinitionMethod.ElevationSurfaces)                       
       {
           ISurface topSurface = GetTopSurface(zone);                  
           bottom = GetBottomSurface(zone).GetValue(x, y);

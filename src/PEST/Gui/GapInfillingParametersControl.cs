@@ -230,7 +230,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                 IPestZone zone = (IPestZone)checkedListBoxPropertyZones.Items[e.Index];
                 if (!m_zones3DGuids.Keys.Contains(zone))
                 {
-                    object propertyZone = Container.GetService<IPluginManager>().GetObjectById(zone.PropertyZoneId);
+                    object propertyZone = Portal.Infrastructure.Interface.Container.GetService<IPluginManager>().GetObjectById(zone.PropertyZoneId);
                     m_zones3DGuids.Add(zone, m_viewControl.Add(propertyZone));
                 }
             }
@@ -323,7 +323,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
             // existing pilot points.
             foreach (IPestZone item in checkedListBoxPropertyZones.CheckedItems)
             {
-                IPropertyZone propertyZone = (IPropertyZone)Container.GetService<IPluginManager>().GetObjectById(item.PropertyZoneId);
+                IPropertyZone propertyZone = (IPropertyZone)Portal.Infrastructure.Interface.Container.GetService<IPluginManager>().GetObjectById(item.PropertyZoneId);
                 PointListData points = new PointListData();
                 foreach (IPilotPoint pp in pilotpoints)
                 {
@@ -415,7 +415,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
             }
             foreach (object item in checkedListBoxPropertyZones.CheckedItems)
             {
-                IPropertyZone propertyZone = (IPropertyZone)Container.GetService<IPluginManager>().GetObjectById(((IPestZone)item).PropertyZoneId);
+                IPropertyZone propertyZone = (IPropertyZone)Portal.Infrastructure.Interface.Container.GetService<IPluginManager>().GetObjectById(((IPestZone)item).PropertyZoneId);
                 GapInfillingCreator gapInfillingCreator = new GapInfillingCreator(propertyZone, points, threshold)
                 {
                     FeedBackReceiver = ParentForm

@@ -10,7 +10,6 @@ using Velroren.Welnenex.AquaMod.Graphics3D;
 using Velroren.Welnenex.AquaMod.Infrastructure;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.AquaMod.Workflow;
-using WH.Plugins.PropertyZone;
 using Portal.Infrastructure.Interface;
 using Velroren.Welnenex.AquaMod.Business.Plugins.PEST;
 using Velroren.Welnenex.AquaMod.Backbone.Utility;

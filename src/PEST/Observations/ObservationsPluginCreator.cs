@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Velroren.Welnenex.AquaMod.Business.Managers;
-using Velroren.Welnenex.AquaMod.Business.Services;
 using Velroren.Welnenex.AquaMod.Business.Utils;
 using Velroren.Welnenex.AquaMod.Infrastructure;
 using Velroren.Welnenex.AquaMod.Backbone;

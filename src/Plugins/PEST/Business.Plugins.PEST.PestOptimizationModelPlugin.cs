@@ -1,5 +1,4 @@
 using System;
-using Infragistics.Win.UltraWinGrid;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +9,7 @@ using System.Runtime.Serialization;
 using System.Reflection;
 using Velroren.Welnenex.AquaMod.Storage;
 using Velroren.Welnenex.AquaMod.Backbone.Utility;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velroren.Welnenex.AquaMod.Backbone.Services;
 using Velroren.Welnenex.AquaMod.Interface;
 using System.Drawing;
@@ -20,7 +19,6 @@ using Portal.Infrastructure.Interface;
 using Velroren.Welnenex.AquaMod.Exceptions;
 using Velroren.Welnenex.Aqualego.Infrastructure.Extensions;
 using Velroren.Welnenex.AquaMod.Backbone.WinForms;
-using Velroren.Welnenex.AquaMod.Backbone.Properties;
 using Velroren.Welnenex.AquaMod.Backbone.Services.SettingsServices;
 using Velroren.Welnenex.AquaMod.Backbone.Services.SettingsServices.Templates;
 using Velroren.Welnenex.AquaMod.Business.Utils;
@@ -28,15 +26,10 @@ using Velroren.Welnenex.AquaMod.Business.Managers;
 
 using System.Windows.Forms;
 using Velroren.Welnenex.AquaMod.Business.PEST.Gui;
-using Velroren.Welnenex.AquaMod.Business.PEST.WfSteps;
 using Velroren.Welnenex.AquaMod.Business.PEST;
-using Velroren.Welnenex.AquaMod.Business.Services;
 using System.Data;
 using WH.Common;
-using Velroren.Welnenex.AquaMod.Business.PEST.WfAddinGrid;
 
-using Velroren.Welnenex.AquaMod.Business.Extensions;
-using Velroren.Welnenex.AquaMod.Business.Mappers;
 using WH.Routing;
 using System.Text;
 using Container = Portal.Infrastructure.Interface.Container;
@@ -1377,7 +1370,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             private Guid FindAssociatedWorkflow()
             {
                 IWorkflowManager wm = Container.ProjectContainer.Resolve<IWorkflowManager>();
-                IModel model = PluginQueries.FindAncestor(this.Id, PluginType.Project);
+                IModel model = (IModel)PluginQueries.GetObjectById(PluginQueries.FindAncestor(this.Id, PluginType.Project));
 
                 Guid[] all = wm.GetProjectWorkflows(WorkflowFilter.Owned);
                 foreach (Guid id in all)

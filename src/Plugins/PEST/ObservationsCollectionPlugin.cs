@@ -10,16 +10,14 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Linq;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Velroren.Welnenex.AquaMod.Backbone;
 using Velroren.Welnenex.AquaMod.Backbone.Services;
 using Velroren.Welnenex.AquaMod.Backbone.Services.SettingsServices;
 using Velroren.Welnenex.AquaMod.Backbone.Services.SettingsServices.Templates;
 using Velroren.Welnenex.AquaMod.Backbone.Utility;
 using Velroren.Welnenex.AquaMod.Business;
-using Velroren.Welnenex.AquaMod.Business.Commands.Base;
 using Velroren.Welnenex.AquaMod.Business.Managers;
-using Velroren.Welnenex.AquaMod.Business.Messaging;
 using Velroren.Welnenex.AquaMod.Business.Utils;
 using Velroren.Welnenex.AquaMod.Exceptions;
 using Velroren.Welnenex.AquaMod.I18n;
@@ -700,11 +698,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         System.Collections.IDictionary IManifest.Properties
         {
             get { return m_manifest.Properties; }
-        }
-
-        string IManifest.TypeName
-        {
-            get { throw new NotImplementedException(); }
         }
 
         #endregion

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Csla;
 using CSLA = Csla;

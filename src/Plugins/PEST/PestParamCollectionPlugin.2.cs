@@ -10,31 +10,26 @@ using System.Runtime.Serialization;
 using System.Security.Cryptography;
 
 using CSLA = Csla;
-using CSLAValid = Csla.Validation;
-using CSSLASec = Csla.Security;
 
 using Velroren.Welnenex.AquaMod.Exceptions;
 using Velroren.Welnenex.AquaMod.I18n;
-using Velroren.Welnenex.AquaMod.Model.Services;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.AquaMod.Backbone.Services.SettingsServices;
 using Velroren.Welnenex.AquaMod.Backbone;
 using Velroren.Welnenex.AquaMod.Backbone.WinForms;
-using Velroren.Welnenex.AquaMod.Backbone.WinForms.Controls;
 using Velroren.Welnenex.AquaMod.Backbone.Services;
 using Velroren.Welnenex.AquaMod.Backbone.Services.SettingsServices.Templates;
 using Velroren.Welnenex.AquaMod.Backbone.Utility;
 using Velroren.Welnenex.AquaMod.Backbone.Business.CommonObjects;
 using Velroren.Welnenex.AquaMod.Storage;
 
-using Velroren.Welnenex.AquaMod.Business.Plugins.Primitives;
 using Velroren.Welnenex.AquaMod.Business.Plugins.ConceptualModelPlugin;
 using Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin;
 using Velroren.Welnenex.AquaMod.Business.Managers;
 using Velroren.Welnenex.AquaMod.Business.Utils;
 
 using Portal.Infrastructure.Interface;
-using Microsoft.Practices.Unity;
+using Unity;
 using WH.Common;
 
 namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST

@@ -7,36 +7,26 @@ using System.Data;
 using System.Windows.Forms;
 
 using CSLA = Csla;
-using CSLASec = Csla.Security;
-using CSLAValid = Csla.Validation;
 using Velroren.Welnenex.Aqualego.Infrastructure.Extensions;
 
 using Velroren.Welnenex.AquaMod.Exceptions;
 using Velroren.Welnenex.AquaMod.I18n;
 using Velroren.Welnenex.AquaMod;
-using Velroren.Welnenex.AquaMod.Enumerators;
 using Velroren.Welnenex.AquaMod.Storage;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.AquaMod.Backbone.Services.SettingsServices;
 using Velroren.Welnenex.AquaMod.Backbone;
 using Velroren.Welnenex.AquaMod.Backbone.WinForms;
-using Velroren.Welnenex.AquaMod.Backbone.WinForms.Controls;
 using Velroren.Welnenex.AquaMod.Backbone.Services;
 using Velroren.Welnenex.AquaMod.Backbone.Services.SettingsServices.Templates;
 using Velroren.Welnenex.AquaMod.Backbone.Utility;
-using Velroren.Welnenex.AquaMod.Backbone.Business.CommonObjects;
-using Velroren.Welnenex.AquaMod.Business.Plugins.Primitives;
 using Velroren.Welnenex.AquaMod.Business.Plugins.ConceptualModelPlugin;
 using Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin;
 using Velroren.Welnenex.AquaMod.Business.Managers;
 using Velroren.Welnenex.AquaMod.Business.Utils;
-using Velroren.Welnenex.AquaMod.Business.Unity;
-using Velroren.Welnenex.AquaMod.Geometry;
-using Velroren.Welnenex.AquaMod.Model.Services;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Portal.Infrastructure.Interface;
-using Portal.Infrastructure.Unity;
 using WH.Common;
 
 namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
@@ -94,7 +84,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                             // The new parameter comes from the plugin manager, so it has its own
                             // Id. That Id is then recorded in m_idList, which keeps it visible to
                             // Count and GetObjectByIndex on later passes of this loop.
-                            IPestParameter newParam = m_pluginManager.InstantiatePlugin(PluginType.PestParameter) as IPestParameter;
+                            IPestParameter newParam = m_pluginManager.InstantiatePlugin(PluginType.PEST_OPTIMIZATION_PARAMETER) as IPestParameter;
                             newParam.ParamType = s;
                             newParam.ParentCM = m_cmId;
                             ((IIdentifiable)newParam).Description = GetParamDesc(s);

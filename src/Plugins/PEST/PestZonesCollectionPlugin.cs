@@ -6,8 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Drawing;
-using Velroren.Welnenex.CreateFiniteElementMesh.Boundaries;
-using Velroren.Welnenex.CreateFiniteElementMesh.Cell;
 using Csla;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.AquaMod.Storage;
@@ -23,9 +21,8 @@ using Velroren.Welnenex.Aqualego.Infrastructure.Extensions;
 using Portal.Infrastructure.Interface;
 using Velroren.Welnenex.AquaMod.Business.Managers;
 using Velroren.Welnenex.AquaMod.I18n;
-using Microsoft.Practices.Unity;
+using Unity;
 using WH.Common;
-using WH.Utilities.Graphics;
 using Velroren.Welnenex.AquaMod.Business.Plugins.ConceptualModelPlugin;
 
 
@@ -513,7 +510,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 }
 
                 // pass everything off to the persitence layer to fetch the state from persistent storage
-                Persistence.Instance.DataPortal_Fetch(criteria.Value, this, out pzpanother);
+                Persistence.Instance.DataPortal_Fetch(criteria.Value, this, ref pzpanother);
                 // The action list is a non-serialized field, so after fields are restored from
                 // storage it has to be rebuilt.
                 MakeActionList();
@@ -824,11 +821,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         System.Collections.IDictionary IManifest.Properties
         {
             get { return m_manifest.Properties; }
-        }
-
-        string IManifest.TypeName
-        {
-            get { throw new System.NotImplementedException(); }
         }
 
         #endregion
@@ -1173,7 +1165,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             float[] positions = new float[totalClasses];
             // The positions array allocated above is replaced by the out parameter. Only the
             // colour table is kept.
-            colorTemplates[((object)colors[StringKey.Category]).ToString()].InterpolateColors(out positions, out colorTable, (int)(colors[StringKey.NumOfClass]));
+            colorTemplates[((object)colors[StringKey.Category]).ToString()].InterpolateColors(ref positions, ref colorTable, (int)(colors[StringKey.NumOfClass]));
 
             colors[StringKey.ColorTable] = colorTable;
 
@@ -1372,7 +1364,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                             if (prop.Quantity.ID.Equals(parType))
                             {
                                 IPestZone pestZonePlugin = Container.GetService<IBusinessFacade>().
-                                    InstantiatePlugin(PluginType.Pest) as IPestZone;
+                                    InstantiatePlugin(PluginType.PEST_OPTIMIZATION_ZONE) as IPestZone;
                                 pestZonePlugin.ParamType = prop.Quantity.ID;
                                 pestZonePlugin.PropertyZoneId = propertyZonePlugin.Id;
                                 pestZonePlugin.ParentCM = m_cmId;

@@ -18,11 +18,10 @@ using Velroren.Welnenex.AquaMod.Business.Managers;
 using Csla;
 using Velroren.Welnenex.AquaMod.Storage;
 using System.IO;
-using Csla.Core;
 using System.Runtime.Serialization;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.Aqualego.Infrastructure.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Portal.Infrastructure.Interface;
 using StringKey = Velroren.Welnenex.AquaMod.Backbone.Utility.StringKey;
 

@@ -67,7 +67,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         /// </summary>
         private void CreateSettings()
         {
-            ObjectSettings objSettings = Services.ServiceManager.Services.Get<SettingsService>().Store.GetObject(Id);
+            ObjectSettings objSettings = ServiceManager.Services.Get<SettingsService>().Store.GetObject(Id);
             if (objSettings == null) 
                 throw new ArgumentNullException("StoreUserInputToSettings error");
 
@@ -187,7 +187,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 			colorSetting[StringKey.GlobalTemplate] = false;
 			colorSetting[StringKey.Stretched] = true;
             colorSetting[StringKey.NumOfClass] = 7;    // this will get replaced when the model builds the datasetviewer
-			var colortemplate = Services.ServiceManager.Services.Get<RenderService>().ColorTemplates;
+			var colortemplate = ServiceManager.Services.Get<RenderService>().ColorTemplates;
 
 			// The number of classes comes from the Elevation template, so the earlier value 7 is
 			// overwritten immediately and the arrays are sized to the template.

@@ -3,13 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.AccessControl;
-using Csla;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velroren.Welnenex.Aqualego.Infrastructure.Extensions;
 using Velroren.Welnenex.AquaMod.I18n;
 using WH.Common;
 using Velroren.Welnenex.AquaMod.Backbone;
-using Velroren.Welnenex.AquaMod.Backbone.Exceptions;
 using Velroren.Welnenex.AquaMod.Backbone.Services;
 using Velroren.Welnenex.AquaMod.Backbone.Services.SettingsServices;
 using Velroren.Welnenex.AquaMod.Backbone.Utility;
@@ -19,13 +17,10 @@ using Velroren.Welnenex.AquaMod.Exceptions;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.AquaMod.Business.Utils;
 using Portal.Infrastructure.Interface;
-using Velroren.Welnenex.AquaMod.Business.Plugins.PEST.SettingsPage;
 using Velroren.Welnenex.AquaMod.Backbone.Services.SettingsServices.Templates;
 using System.Windows.Forms;
 using CoordinateSystem = Velroren.Welnenex.AquaMod.Business.Utils.CoordinateSystem;
-using PageGeneralDetails = Velroren.Welnenex.AquaMod.Business.Plugins.PEST.SettingsPage.PageGeneralDetails;
 using PropertyTable = Velroren.Welnenex.AquaMod.Backbone.PropertyTable;
-using UltraGridBand = Infragistics.Win.UltraWinGrid.UltraGridBand;
 
 
 namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
@@ -249,7 +244,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		{
             // Assumes CreateSettings has populated the store; a missing entry passes null, which
             // ClearViewerSettingsGuiTemplate does not guard against.
-            var objSettings = Services.ServiceManager.Services.Get<SettingsService>().Store.GetObject(m_id);
+            var objSettings = ServiceManager.Services.Get<SettingsService>().Store.GetObject(m_id);
             ClearViewerSettingsGuiTemplate(objSettings);
         }
 
@@ -365,11 +360,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             get { return m_manifest.Properties; }
         }
 
-        string IManifest.TypeName
-        {
-            get { throw new NotImplementedException(); }
-        }
-
         #endregion
 
         #region Get objects 
@@ -440,7 +430,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 			CreateSettings();  
 			
             
-			var objectSettings = Services.ServiceManager.Services.Get<SettingsService>().Store.GetObject(Id);
+			var objectSettings = ServiceManager.Services.Get<SettingsService>().Store.GetObject(Id);
 			var es = objectSettings.GetExternalSettings(viewId);
 			if (es == null)
 			{
@@ -473,7 +463,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		}
 		public void RegisterExternalSettingsPageControls(System.Guid viewId, string viewType)
 		{
-		    var objectSettings = Services.ServiceManager.Services.Get<SettingsService>().Store.GetObject(m_id);
+		    var objectSettings = ServiceManager.Services.Get<SettingsService>().Store.GetObject(m_id);
 
 			if (viewType == ViewType.DataSetViewer.ToString())
 			{

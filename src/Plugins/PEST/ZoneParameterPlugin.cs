@@ -10,9 +10,8 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Csla;
-using Microsoft.Practices.Unity;
+using Unity;
 using Velroren.Welnenex.AquaMod.Backbone;
-using Velroren.Welnenex.AquaMod.Backbone.Exceptions;
 using Velroren.Welnenex.AquaMod.Backbone.Utility;
 using Velroren.Welnenex.AquaMod.Backbone.WinForms;
 using Velroren.Welnenex.AquaMod.Backbone.Services;
@@ -27,7 +26,7 @@ using SettingsColor = Velroren.Welnenex.AquaMod.Backbone.WinForms.SettingsColor;
 using Velroren.Welnenex.AquaMod.Business.Utils;
 using WH.Common;
 using Portal.Infrastructure.Interface;
-using Velroren.Welnenex.AquaMod.Business.Plugins.PEST.Extensions;
+using Container = Portal.Infrastructure.Interface.Container;
 using Velroren.Welnenex.Aqualego.Infrastructure.Extensions;
 
 

@@ -1,0 +1,10 @@
+namespace Velroren.Welnenex.AquaMod.Business.PEST
+{
+    /// <summary>
+    /// Values of the "InfillingOption" setting; they agree with PilotPointsGeneration.
+    /// </summary>
+    public enum InfillingOptionTypes
+    {
+        Triangulation = PilotPointsGeneration.Triangulation
+    }
+}
