@@ -697,6 +697,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 
         private void DataPortal_Delete(Criteria criteria)
         {
+            Persistence.Instance.Delete(criteria.Id);
         }
 
         #endregion

@@ -2,6 +2,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 {
     using System;
     using Velroren.Welnenex.AquaMod.Backbone.Services;
+    using Velroren.Welnenex.AquaMod.Business.Plugins.PEST;
     using Velroren.Welnenex.AquaMod.Interface;
 
     /// <summary>
@@ -16,14 +17,33 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         }
 
         /// <summary>
-        /// Always returns null; the plugin manager is fetched but not used, and neither argument is
-        /// read.
+        /// Creates the optimization model of the conceptual model and adds it to the plugin manager;
+        /// with bCreateChildren also its parameter, zone, pilot point and observation collections.
         /// </summary>
         public object CreateOptimizationModel(bool bCreateChildren, Guid cmId)
         {
             IPluginManager manager = Portal.Infrastructure.Interface.Container.GetService<IPluginManager>();
 
-            return null;
+            PestOptimizationModelPlugin model = PestOptimizationModelPlugin.NewPestOptimizationModelPlugin();
+            model.SetCmId(cmId);
+            manager.Add(model);
+            if (bCreateChildren)
+            {
+                PestParamCollectionPlugin parameters = PestParamCollectionPlugin.NewPestParamCollectionPlugin();
+                parameters.SetCmId(cmId);
+                PestZonesCollectionPlugin zones = PestZonesCollectionPlugin.NewPestZonesCollectionPlugin();
+                zones.SetCmId(cmId);
+                PilotPointsCollectionPlugin pilotPoints = PilotPointsCollectionPlugin.NewPilotPointsCollectionPlugin();
+                pilotPoints.SetCmId(cmId);
+                ObservationsCollectionPlugin observations = ObservationsCollectionPlugin.NewObservationsCollectionPlugin();
+                observations.SetCmId(cmId);
+                foreach (object child in new object[] { parameters, zones, pilotPoints, observations })
+                {
+                    model.Add(child);
+                    manager.Add(child);
+                }
+            }
+            return model;
         }
     }
 }

@@ -308,7 +308,6 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         /// </summary>
         protected override void DataPortal_DeleteSelf()
         {
-            // Delete does nothing, so removing a zone leaves its stored data in place.
             DataPortal_Delete(new Criteria(m_id));
         }
 
@@ -318,6 +317,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         /// <param name="criteria">the criteria</param>
         private void DataPortal_Delete(Criteria criteria)
         {
+            Persistence.Instance.Delete(criteria.Id);
         }
 
         /// <summary>

@@ -534,6 +534,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 
 		private void DataPortal_Delete(Criteria criteria)
 		{
+			Velroren.Welnenex.AquaMod.Storage.Persistence.Instance.Delete(criteria.Id);
 		}
 
 

@@ -3,13 +3,10 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using Velroren.Welnenex.AquaMod.Backbone.Services;
 using Velroren.Welnenex.AquaMod.Business;
-using Velroren.Welnenex.AquaMod.Business.Model;
 using Velroren.Welnenex.AquaMod.Business.PEST;
 using Velroren.Welnenex.AquaMod.Business.PEST.Gui;
 using Velroren.Welnenex.AquaMod.Business.Plugins.PEST;
-using Velroren.Welnenex.AquaMod.Business.Utils;
 using Xunit;
 
 namespace PEST.Tests
@@ -36,8 +33,7 @@ namespace PEST.Tests
         [Fact]
         public void ControlsFindTheirLayoutResources()
         {
-            ServiceManager.Services.Add<IProjectInformationService>(new ProjectInformationService(
-                new Project(null, null, new UnitSettings(new UnitCategory("Length", new Unit("m"))))));
+            TestHost.Start();
 
             GapInfillingParametersControl gapInfilling = new GapInfillingParametersControl(null);
             Control preview = gapInfilling.Controls.Find("btnPreview", true).Single();

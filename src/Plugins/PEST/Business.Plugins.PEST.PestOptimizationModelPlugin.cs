@@ -215,6 +215,14 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             return _plugin;
         }
 
+        /// <summary>
+        /// Set the id of the conceptual model the optimization model belongs to
+        /// </summary>
+        internal void SetCmId(Guid cmId)
+        {
+            m_cmId = cmId;
+        }
+
         public static PestOptimizationModelPlugin GetPestOptimizationModelPlugin(Guid id)
         {
             return DataPortal.Fetch<PestOptimizationModelPlugin>(new SingleCriteria<PestOptimizationModelPlugin, Guid>(id));

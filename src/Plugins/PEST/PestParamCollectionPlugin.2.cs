@@ -90,6 +90,15 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		[NonSerialized]
 		private IPluginManager m_pluginManager;
 
+		/// <summary>
+		/// Set the id of the associated conceptual model
+		/// </summary>
+		/// <param name="cmId">conceptual model id</param>
+		internal void SetCmId(Guid cmId)
+		{
+			m_cmId = cmId;
+		}
+
 
         #region IPlugin Implementation
 

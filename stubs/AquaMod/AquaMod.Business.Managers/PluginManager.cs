@@ -3,6 +3,7 @@
 // message bus when they are added and knows each object's parent.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Velroren.Welnenex.AquaMod.Backbone;
 using Velroren.Welnenex.AquaMod.Business.Model;
 using Velroren.Welnenex.AquaMod.Interface;
@@ -88,15 +89,26 @@ namespace Velroren.Welnenex.AquaMod.Business.Managers
         }
 
         /// <summary>
-        /// Puts another instance in the place of the object with the same id.
+        /// Puts another instance in the place of the object with the same id, registered on the
+        /// message bus in its stead.
         /// </summary>
         public void Replace(object item)
         {
             Guid id = ((IIdentifiable)item).Id;
             int index = m_objects.FindIndex(o => ((IIdentifiable)o).Id == id);
-            if (index >= 0)
+            if (index >= 0 && m_objects[index] != item)
             {
+                IPlugin old = m_objects[index] as IPlugin;
+                if (old != null)
+                {
+                    old.Unregister();
+                }
                 m_objects[index] = item;
+                IPlugin plugin = item as IPlugin;
+                if (plugin != null)
+                {
+                    plugin.Register(MessageBus.Instance());
+                }
             }
         }
 
@@ -144,10 +156,12 @@ namespace Velroren.Welnenex.AquaMod.Business.Managers
         }
 
         /// <summary>
-        /// The ids of the object's model items and contained plug-ins.
+        /// The ids of the object's model items and contained plug-ins, less those the host placed
+        /// under another parent, and of the objects the host placed under it.
         /// </summary>
         public List<Guid> GetChildren(object item)
         {
+            Guid itemId = ((IIdentifiable)item).Id;
             List<Guid> children = new List<Guid>();
             IPlugin plugin = item as IPlugin;
             IModel model = plugin != null && plugin.Model != null ? plugin.Model : item as IModel;
@@ -177,6 +191,8 @@ namespace Velroren.Welnenex.AquaMod.Business.Managers
                     children.Add(id);
                 }
             }
+            children.RemoveAll(id => m_parents.ContainsKey(id) && m_parents[id] != itemId);
+            children.AddRange(m_parents.Where(p => p.Value == itemId && !children.Contains(p.Key)).Select(p => p.Key));
             return children;
         }
     }

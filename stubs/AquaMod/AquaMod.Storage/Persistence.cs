@@ -37,9 +37,32 @@ namespace Velroren.Welnenex.AquaMod.Storage
             get { return m_instance; }
         }
 
-        public bool Contains(Guid id)
+        /// <summary>
+        /// The ids of the objects stored.
+        /// </summary>
+        public IEnumerable<Guid> Ids
         {
-            return m_store.ContainsKey(id);
+            get { return new List<Guid>(m_store.Keys); }
+        }
+
+        /// <summary>
+        /// A copy of the stored object of the id.
+        /// </summary>
+        public object Read(Guid id)
+        {
+            using (MemoryStream stream = new MemoryStream(m_store[id]))
+            {
+                return new BinaryFormatter().Deserialize(stream);
+            }
+        }
+
+        /// <summary>
+        /// Empties the store and the cache, as for a new project.
+        /// </summary>
+        public void Clear()
+        {
+            m_store.Clear();
+            ObjectsCache.Instance().Clear();
         }
 
         /// <summary>
@@ -59,15 +82,11 @@ namespace Velroren.Welnenex.AquaMod.Storage
         /// </summary>
         public void DataPortal_Fetch(Guid id, object target, ref object data)
         {
-            byte[] bytes;
-            if (!m_store.TryGetValue(id, out bytes))
+            if (!m_store.ContainsKey(id))
             {
                 throw new KeyNotFoundException(String.Format("No object with id {0} is stored", id));
             }
-            using (MemoryStream stream = new MemoryStream(bytes))
-            {
-                data = new BinaryFormatter().Deserialize(stream);
-            }
+            data = Read(id);
             ObjectFieldsCopy(data, target);
         }
 

@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Velroren.Welnenex.AquaMod.Business.Utils;
+using Velroren.Welnenex.AquaMod.Interface;
+
+namespace PestHost
+{
+    /// <summary>
+    /// The main window: the project's objects in a tree, whose right-click menu lists and runs the
+    /// selected object's actions, and the host's own steps in the menu.
+    /// </summary>
+    public class MainForm : Form
+    {
+        private readonly Host m_host;
+        private readonly TreeView m_tree = new TreeView();
+        private readonly ContextMenuStrip m_actions = new ContextMenuStrip();
+
+        public MainForm(Host host)
+        {
+            m_host = host;
+            Text = "PEST module - " + host.Sample.Project.Caption;
+            ClientSize = new System.Drawing.Size(600, 700);
+
+            MenuStrip menu = new MenuStrip();
+            ToolStripMenuItem project = new ToolStripMenuItem("Project");
+            project.DropDownItems.Add("Save project...", null, (s, e) => SaveProject());
+            project.DropDownItems.Add("Open project...", null, (s, e) => OpenProject());
+            project.DropDownItems.Add("Exit", null, (s, e) => Close());
+            menu.Items.Add(project);
+
+            m_tree.Dock = DockStyle.Fill;
+            m_tree.ContextMenuStrip = m_actions;
+            m_tree.NodeMouseClick += (s, e) => m_tree.SelectedNode = e.Node;
+            m_actions.Opening += (s, e) => e.Cancel = !ListActions();
+
+            Controls.Add(m_tree);
+            Controls.Add(menu);
+            MainMenuStrip = menu;
+            Util.MainForm = this;
+            host.TreeChanged += (s, e) => RefreshTree();
+            RefreshTree();
+        }
+
+        public TreeView Tree
+        {
+            get { return m_tree; }
+        }
+
+        /// <summary>
+        /// Shows the objects without a parent and, below each, its children.
+        /// </summary>
+        public void RefreshTree()
+        {
+            m_tree.BeginUpdate();
+            m_tree.Nodes.Clear();
+            for (int i = 0; i < m_host.Plugins.Count; i++)
+            {
+                object item = m_host.Plugins.GetObjectByIndex(i);
+                if (m_host.Plugins.GetParent(((IIdentifiable)item).Id) == Guid.Empty)
+                {
+                    m_tree.Nodes.Add(Node(item, new List<object>()));
+                }
+            }
+            m_tree.ExpandAll();
+            m_tree.EndUpdate();
+        }
+
+        private TreeNode Node(object item, List<object> ancestors)
+        {
+            TreeNode node = new TreeNode(((IIdentifiable)item).Caption) { Tag = item };
+            ancestors.Add(item);
+            foreach (Guid id in m_host.Plugins.GetChildren(item))
+            {
+                object child = m_host.Plugins.GetObjectById(id);
+                if (child != null && !ancestors.Contains(child))
+                {
+                    node.Nodes.Add(Node(child, ancestors));
+                }
+            }
+            ancestors.Remove(item);
+            return node;
+        }
+
+        /// <summary>
+        /// Fills the right-click menu with the selected object's actions; false when it has none.
+        /// </summary>
+        private bool ListActions()
+        {
+            m_actions.Items.Clear();
+            IPlugin plugin = m_tree.SelectedNode == null ? null : m_tree.SelectedNode.Tag as IPlugin;
+            IActionList actions = plugin == null ? null : plugin.ActionList;
+            for (int i = 0; actions != null && i < actions.Count; i++)
+            {
+                IAction action = actions.GetAction(i);
+                m_actions.Items.Add(action.Caption, null, (s, e) => Run(action)).Enabled = action.Enabled;
+            }
+            return m_actions.Items.Count > 0;
+        }
+
+        private void Run(IAction action)
+        {
+            try
+            {
+                action.Execute(null);
+            }
+            catch (Exception ex)
+            {
+                Util.ShowErrorMsg(ex.Message);
+            }
+            RefreshTree();
+        }
+
+        private void SaveProject()
+        {
+            using (SaveFileDialog dialog = new SaveFileDialog { Filter = "PEST project|*.pest" })
+            {
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    m_host.SaveProject(dialog.FileName);
+                }
+            }
+        }
+
+        private void OpenProject()
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog { Filter = "PEST project|*.pest" })
+            {
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    m_host.OpenProject(dialog.FileName);
+                }
+            }
+        }
+    }
+}

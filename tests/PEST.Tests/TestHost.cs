@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PestHost;
+using Velroren.Welnenex.AquaMod.Interface;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PEST.Tests
+{
+    /// <summary>
+    /// Starts the example host on its sample model in a new data folder, and answers the message
+    /// boxes an action shows.
+    /// </summary>
+    internal static class TestHost
+    {
+        public static Host Start()
+        {
+            return Host.Start(Path.Combine(Path.GetTempPath(), "PestTests", Guid.NewGuid().ToString("N")));
+        }
+
+        /// <summary>
+        /// Runs the action, answering each message box it shows; returns the boxes' texts.
+        /// </summary>
+        public static List<string> Answering(DialogResult answer, Action action)
+        {
+            List<string> texts = new List<string>();
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    {
+                        texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                        box.DialogResult = answer;
+                    }
+                };
+                timer.Start();
+                action();
+            }
+            return texts;
+        }
+
+        /// <summary>
+        /// The plug-in's action of the caption.
+        /// </summary>
+        public static IAction Action(object plugin, string caption)
+        {
+            IActionList actions = ((IPlugin)plugin).ActionList;
+            return Enumerable.Range(0, actions.Count).Select(actions.GetAction).Single(a => a.Caption == caption);
+        }
+
+        public static object Field(object obj, string name)
+        {
+            return obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(obj);
+        }
+    }
+}
