@@ -56,6 +56,11 @@ namespace PestHost
         public event EventHandler TreeChanged;
 
         /// <summary>
+        /// Raised with the object whose caption the user is asked to edit.
+        /// </summary>
+        public event EventHandler RenameRequested;
+
+        /// <summary>
         /// Starts the host on a project data folder: services, factories, the sample model and its
         /// PEST model. A host started before is shut down first.
         /// </summary>
@@ -153,20 +158,37 @@ namespace PestHost
                         event_arg.SetAttribute(Event_Attr_List.PEST_PestParameterObject, ChooseParameterToDelete((IPilotPoint)event_arg.Sender));
                     }
                     break;
+                case Event_Type.MODEL_REMOVE:
+                    // The removed object leaves the collections that hold it.
+                    Event removed = new Event(this, Event_Type.EVENT_REMOVE_OBJECT);
+                    removed.SetAttribute(Event_Attr_List.EVENT_ATTR_DELETION_ID, event_arg.GetAttribute(Event_Attr_List.REMOVE_ID));
+                    MessageBus.Instance().SendEvent(removed);
+                    OnTreeChanged();
+                    break;
+                case Event_Type.MODEL_ELEMENT_RENAME_EDIT:
+                    if (RenameRequested != null)
+                    {
+                        RenameRequested(event_arg.GetAttribute(Event_Attr_List.SENDER), EventArgs.Empty);
+                    }
+                    break;
                 case Event_Type.PestPilotPointsParameterAdded:
                 case Event_Type.PestPilotPointsRequestUpdate:
                 case Event_Type.PEST_PARAMETER_PPOINT_ADDED:
                 case Event_Type.PESTPilotPointCreated:
                 case Event_Type.PEST_InvalidateView:
-                case Event_Type.MODEL_REMOVE:
                 case Event_Type.DATA_RELOAD:
                 case Event_Type.AddPluginObject:
                 case Event_Type.REGISTER_STAKEHOLDER:
-                    if (TreeChanged != null)
-                    {
-                        TreeChanged(this, EventArgs.Empty);
-                    }
+                    OnTreeChanged();
                     break;
+            }
+        }
+
+        private void OnTreeChanged()
+        {
+            if (TreeChanged != null)
+            {
+                TreeChanged(this, EventArgs.Empty);
             }
         }
 
@@ -236,10 +258,7 @@ namespace PestHost
                     Plugins.Add(plugin);
                 }
             }
-            if (TreeChanged != null)
-            {
-                TreeChanged(this, EventArgs.Empty);
-            }
+            OnTreeChanged();
         }
     }
 }

@@ -39,6 +39,14 @@ namespace PestHost
             MainMenuStrip = menu;
             Util.MainForm = this;
             host.TreeChanged += (s, e) => RefreshTree();
+            host.RenameRequested += (s, e) => Rename(s);
+            m_tree.AfterLabelEdit += (s, e) =>
+            {
+                if (e.Label != null)
+                {
+                    ((IIdentifiable)e.Node.Tag).Caption = e.Label;
+                }
+            };
             RefreshTree();
         }
 
@@ -80,6 +88,32 @@ namespace PestHost
             }
             ancestors.Remove(item);
             return node;
+        }
+
+        /// <summary>
+        /// Lets the user edit the object's caption in the tree.
+        /// </summary>
+        private void Rename(object item)
+        {
+            TreeNode node = Find(m_tree.Nodes, item);
+            if (node != null)
+            {
+                m_tree.LabelEdit = true;
+                node.BeginEdit();
+            }
+        }
+
+        private static TreeNode Find(TreeNodeCollection nodes, object item)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                TreeNode found = node.Tag == item ? node : Find(node.Nodes, item);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
 
         /// <summary>

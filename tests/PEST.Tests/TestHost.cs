@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using PestHost;
+using Velroren.Welnenex.AquaMod.Backbone;
 using Velroren.Welnenex.AquaMod.Interface;
 using Xunit;
 
@@ -52,6 +53,34 @@ namespace PEST.Tests
         {
             IActionList actions = ((IPlugin)plugin).ActionList;
             return Enumerable.Range(0, actions.Count).Select(actions.GetAction).Single(a => a.Caption == caption);
+        }
+
+        /// <summary>
+        /// Records the events of the types sent on the message bus while it is open.
+        /// </summary>
+        public static List<IEvent> Recording(Action action, params Event_Type[] types)
+        {
+            Recorder recorder = new Recorder();
+            MessageBus.Instance().Subscribe(recorder, Event_Type.All);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                MessageBus.Instance().Unsubscribe(recorder, Event_Type.All);
+            }
+            return recorder.Events.Where(e => types.Contains(e.Type)).ToList();
+        }
+
+        private class Recorder : IListener
+        {
+            public readonly List<IEvent> Events = new List<IEvent>();
+
+            public void Command(IEvent event_arg)
+            {
+                Events.Add(event_arg);
+            }
         }
 
         public static object Field(object obj, string name)

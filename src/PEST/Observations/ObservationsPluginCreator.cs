@@ -77,9 +77,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Observations
 			};
 
             Dictionary<string, object> result = (Dictionary<string, object>)apiFacade.RequestResponse(parameterList);
-            // The lookup key for the return value is the chosen group key, which can differ from
-            // the key tested here.
-            if (result.ContainsKey(ApiKeys.cObsrvationWellsId))
+            if (result.ContainsKey(_parakey))
             {
                 return (Guid)result[_parakey];
             }

@@ -537,14 +537,14 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         public void Register(IMessageBus message_bus)
         {
             m_messageBus = message_bus;
-            m_messageBus.Subscribe(this, Event_Type.EVENT_COMMAND);
+            m_messageBus.Subscribe(this, Event_Type.EVENT_REMOVE_OBJECT);
         }
 
         public void Unregister()
         {
             if (m_messageBus != null)
             {
-                m_messageBus.Unsubscribe(this, Event_Type.EVENT_COMMAND);
+                m_messageBus.Unsubscribe(this, Event_Type.EVENT_REMOVE_OBJECT);
             }
         }
 

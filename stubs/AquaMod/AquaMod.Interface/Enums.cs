@@ -58,7 +58,6 @@ namespace Velroren.Welnenex.AquaMod.Interface
         REGISTER_STAKEHOLDER,
         PLUGIN_COMMAND,
         DATA_OBJECT_DELETE,
-        EVENT_COMMAND,
         EVENT_REMOVE_OBJECT,
         PLUGIN_ADD,
         MODEL_GROUP_ADD,

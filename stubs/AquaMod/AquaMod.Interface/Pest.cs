@@ -80,7 +80,7 @@ namespace Velroren.Welnenex.AquaMod.Interface
         DateTime Time { get; set; }
     }
 
-    public interface IObservationPoint
+    public interface IObservationPoint : IIdentifiable
     {
         double X { get; set; }
         double Y { get; set; }
