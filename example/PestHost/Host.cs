@@ -13,6 +13,7 @@ using Velroren.Welnenex.AquaMod.Business.Managers;
 using Velroren.Welnenex.AquaMod.Business.Model;
 using Velroren.Welnenex.AquaMod.Business.PEST;
 using Velroren.Welnenex.AquaMod.Business.Plugins.PEST;
+using Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin;
 using Velroren.Welnenex.AquaMod.Business.Utils;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.AquaMod.Storage;
@@ -190,6 +191,30 @@ namespace PestHost
             {
                 TreeChanged(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// Tells the plug-ins that the property zone's geometry has changed.
+        /// </summary>
+        public void PropertyZoneGeometryChanged(PropertyZonePlugin zone)
+        {
+            Event changed = new Event(this, Event_Type.PestPropertyZoneGeometryChanged);
+            changed.SetAttribute(Event_Attr_List.IPropertyZoneGeometry, zone);
+            MessageBus.Instance().SendEvent(changed);
+            OnTreeChanged();
+        }
+
+        /// <summary>
+        /// Removes the property zone from the conceptual model and tells the plug-ins.
+        /// </summary>
+        public void DeletePropertyZone(PropertyZonePlugin zone)
+        {
+            Sample.PropertyZones.Remove(zone.Id);
+            Plugins.Delete(zone.Id, true);
+            Event deleted = new Event(this, Event_Type.DATA_OBJECT_DELETE);
+            deleted.SetAttribute(Event_Attr_List.DATA_OBJECT_ID, zone.Id);
+            MessageBus.Instance().SendEvent(deleted);
+            OnTreeChanged();
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin;
 using Velroren.Welnenex.AquaMod.Business.Utils;
 using Velroren.Welnenex.AquaMod.Interface;
 
@@ -128,6 +129,12 @@ namespace PestHost
             {
                 IAction action = actions.GetAction(i);
                 m_actions.Items.Add(action.Caption, null, (s, e) => Run(action)).Enabled = action.Enabled;
+            }
+            PropertyZonePlugin zone = plugin as PropertyZonePlugin;
+            if (zone != null)
+            {
+                m_actions.Items.Add("Property zone geometry changed", null, (s, e) => m_host.PropertyZoneGeometryChanged(zone));
+                m_actions.Items.Add("Delete property zone", null, (s, e) => m_host.DeletePropertyZone(zone));
             }
             return m_actions.Items.Count > 0;
         }

@@ -115,8 +115,10 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 			// store local copy
 			m_messageBus = message_bus;
 
-			// subscribe for DestroyView notification only
-			m_messageBus.Subscribe(this, Event_Type.DestroyView);
+			// subscribe for the PEST notifications handled by Command
+			m_messageBus.Subscribe(this, Event_Type.PestPilotPointsIgnoredParametersChanged);
+			m_messageBus.Subscribe(this, Event_Type.PestPropertyZoneGeometryChanged);
+			m_messageBus.Subscribe(this, Event_Type.PestNewSchemaCreated);
         }
 
 		/// <summary>
@@ -126,7 +128,9 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		{
 			if (m_messageBus != null)
 			{
-                m_messageBus.Unsubscribe(this, Event_Type.DestroyView);
+                m_messageBus.Unsubscribe(this, Event_Type.PestPilotPointsIgnoredParametersChanged);
+                m_messageBus.Unsubscribe(this, Event_Type.PestPropertyZoneGeometryChanged);
+                m_messageBus.Unsubscribe(this, Event_Type.PestNewSchemaCreated);
             }
 		}
 

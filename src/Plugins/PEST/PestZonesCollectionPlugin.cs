@@ -680,13 +680,13 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         public void Register(IMessageBus message_bus)
         {
             m_messageBus = message_bus;
-            message_bus.Subscribe(this, Event_Type.PLUGIN_COMMAND);
+            message_bus.Subscribe(this, Event_Type.DATA_OBJECT_DELETE);
         }
 
         public void Unregister()
         {
             if (m_messageBus != null)
-                m_messageBus.Unsubscribe(this, Event_Type.PLUGIN_COMMAND);
+                m_messageBus.Unsubscribe(this, Event_Type.DATA_OBJECT_DELETE);
         }
 
         public IModel Model
