@@ -166,6 +166,14 @@ namespace PestHost
                     MessageBus.Instance().SendEvent(removed);
                     OnTreeChanged();
                     break;
+                case Event_Type.PEST_InvalidateView:
+                    // A pilot point has lost a parameter: it is deleted where it stood, and leaves
+                    // the model once it has no parameter left.
+                    Event deleted = new Event(this, Event_Type.OBJECT_DELETED);
+                    deleted.SetAttribute(Event_Attr_List.OBJECT, event_arg.Sender);
+                    MessageBus.Instance().SendEvent(deleted);
+                    OnTreeChanged();
+                    break;
                 case Event_Type.MODEL_ELEMENT_RENAME_EDIT:
                     if (RenameRequested != null)
                     {
@@ -176,7 +184,6 @@ namespace PestHost
                 case Event_Type.PestPilotPointsRequestUpdate:
                 case Event_Type.PEST_PARAMETER_PPOINT_ADDED:
                 case Event_Type.PESTPilotPointCreated:
-                case Event_Type.PEST_InvalidateView:
                 case Event_Type.DATA_RELOAD:
                 case Event_Type.AddPluginObject:
                 case Event_Type.REGISTER_STAKEHOLDER:

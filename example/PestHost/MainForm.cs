@@ -41,6 +41,9 @@ namespace PestHost
             Util.MainForm = this;
             host.TreeChanged += (s, e) => RefreshTree();
             host.RenameRequested += (s, e) => Rename(s);
+            // A pilot point's Delete removes the parameter it is shown under.
+            host.ChooseParameterToDelete = pilotPoint => m_tree.SelectedNode == null || m_tree.SelectedNode.Parent == null
+                ? null : m_tree.SelectedNode.Parent.Tag as IPestParameter;
             m_tree.AfterLabelEdit += (s, e) =>
             {
                 if (e.Label != null)

@@ -102,7 +102,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         {
             // The event carries this parameter's id so the handler can tell which parameter to
             // generate points for.
-            IEvent event_arg = new Event(this, Event_Type.EVT_GENERATE_PILOT_POINTS);
+            IEvent event_arg = new Event(this, Event_Type.GENERATE_PILOT_POINTS);
             event_arg.SetAttribute(Event_Attr_List.ATTR_PEST_PARAMETER_ID, m_id);
 
             m_messageBus.SendEvent(event_arg);
@@ -1033,7 +1033,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 {
                     // The parameter is added again when saving. This also covers pilot points that
                     // came in through AddPoints.
-                    newPPoint.AddParameter(this.ParamType, PestRangeMethod.ManuallySpecified, 0.1, 100000); 
+                    // Specific storage and specific yield are fractions, so their range is 0 to 1.
+                    bool fraction = ParamType.Equals("ss") || ParamType.Equals("sy");
+                    newPPoint.AddParameter(this.ParamType, PestRangeMethod.ManuallySpecified, fraction ? 0 : 0.1, fraction ? 1 : 100000); 
                     newPPoint.Caption = Description + "_" + newPPoint.Caption; 
                     // Name clashes are settled by changing the last character. "P" becomes "P0",
                     // and "P3" becomes "P4". A trailing 9 becomes "10", so "P9" turns into "P10"

@@ -29,8 +29,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         {
             m_type = type;
 
-            // Only an entry-values event carries a parameter id; for any other event type
-            // PestParameter stays null until the setter is used.
+            // An entry-values event carries a parameter id; any other event is sent by the
+            // parameter itself, if by one.
             if (event_arg.Type == Event_Type.CMD_STATE_ENTRY_VALUES)
             {
                 Guid id = (Guid)event_arg.GetAttribute(Event_Attr_List.PARAMETER_ID);
@@ -39,6 +39,10 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 // The cast throws if the id resolves to an object that is not a
                 // PestParameterPlugin.
                 m_pestParameter = (PestParameterPlugin)parameterManager.GetObjectById(id);
+            }
+            else
+            {
+                m_pestParameter = event_arg.Sender as PestParameterPlugin;
             }
 
             // Runs after the parameter lookup because the gap-infilling control is built from

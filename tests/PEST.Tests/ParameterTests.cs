@@ -102,12 +102,17 @@ namespace PEST.Tests
         }
 
         /// <summary>
-        /// A pilot point set of the sample's raw points with ranges of the types, as the wizard
-        /// makes it.
+        /// A pilot point set of the points, by default the sample's raw points, with ranges of the
+        /// types, as the wizard makes it.
         /// </summary>
         internal static PilotPointPlugin PilotPointSet(Host host, params string[] types)
         {
-            PilotPointPlugin pilotPoint = (PilotPointPlugin)((IPilotPoints)host.PestModel.PilotPoints).Create(host.Sample.RawPoints);
+            return PilotPointSet(host, host.Sample.RawPoints, types);
+        }
+
+        internal static PilotPointPlugin PilotPointSet(Host host, IPoints points, params string[] types)
+        {
+            PilotPointPlugin pilotPoint = (PilotPointPlugin)((IPilotPoints)host.PestModel.PilotPoints).Create(points);
             foreach (string type in types)
             {
                 pilotPoint.AddParameter(type, PestRangeMethod.ManuallySpecified, type.StartsWith("k") ? 1e-3 : 0, 1);

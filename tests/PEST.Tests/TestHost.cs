@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -80,6 +81,24 @@ namespace PEST.Tests
             public void Command(IEvent event_arg)
             {
                 Events.Add(event_arg);
+            }
+        }
+
+        /// <summary>
+        /// Runs the static method in a process of the test program, started as Mono starts a program.
+        /// </summary>
+        public static void RunInOwnProcess(Type type, string method)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", string.Format("\"{0}\" {1} {2}", new Uri(typeof(TestHost).Assembly.CodeBase).LocalPath, type.FullName, method))
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true
+            };
+            using (Process process = Process.Start(start))
+            {
+                string errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, errors);
             }
         }
 

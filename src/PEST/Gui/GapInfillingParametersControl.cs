@@ -348,7 +348,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                     // to 1. The range is passed with NotUseRange.
                     double rangseMin = 0.000000000001;
                     double rangseMax = 100000;
-                    if (m_pestParameter.Type.Equals("ss") || m_pestParameter.Type.Equals("sy"))
+                    if (m_pestParameter.ParamType.Equals("ss") || m_pestParameter.ParamType.Equals("sy"))
                     {
                         rangseMin = 0;
                         rangseMax = 1;
@@ -421,6 +421,11 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                     FeedBackReceiver = ParentForm
                 };
                 IPoints pointContained = gapInfillingCreator.Create();
+                // A zone without gaps gives no points.
+                if (pointContained == null)
+                {
+                    continue;
+                }
                 for (int i = 0; i < pointContained.Count; i++)
                 {
                     IPoint point = pointContained.GetPoint(i);

@@ -963,7 +963,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             // while sending are logged and shown to the user.
             if (m_pluginManager.GetObjectById(m_cmId) is IPlugin)
             {
-                Event e = new Event(this, Event_Type.PestCreatePilotPointsPlugin);
+                Event e = new Event(this, Event_Type.CREATE_PILOT_POINT);
                 e.SetAttribute(Event_Attr_List.Id, m_cmId);
                 try
                 {

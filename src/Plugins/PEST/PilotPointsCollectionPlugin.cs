@@ -566,9 +566,9 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         public void Register(IMessageBus message_bus)
         {         
             m_messageBus = message_bus;
-            // Only DROP_3D is subscribed here; the other event types handled in DoCommand must
-            // reach Command through other routes.
-            m_messageBus.Subscribe(this, Event_Type.DROP_3D);
+            m_messageBus.Subscribe(this, Event_Type.OBJECT_DELETED);
+            m_messageBus.Subscribe(this, Event_Type.CHILD_CREATED);
+            m_messageBus.Subscribe(this, Event_Type.DELETE_STAKEHOLDER);
         }
 
         /// <summary>
@@ -578,7 +578,9 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         {
             if (m_messageBus != null)
             {
-                m_messageBus.Unsubscribe(this, Event_Type.DROP_3D);
+                m_messageBus.Unsubscribe(this, Event_Type.OBJECT_DELETED);
+                m_messageBus.Unsubscribe(this, Event_Type.CHILD_CREATED);
+                m_messageBus.Unsubscribe(this, Event_Type.DELETE_STAKEHOLDER);
             }
         }
         public IModel Model

@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using PestHost;
+using Velroren.Welnenex.AquaMod.Backbone;
+using Velroren.Welnenex.AquaMod.Business.PEST;
+using Velroren.Welnenex.AquaMod.Business.Plugins.PEST;
+using Velroren.Welnenex.AquaMod.Interface;
+using Velroren.Welnenex.AquaMod.Workflow;
+using Xunit;
+
+namespace PEST.Tests
+{
+    public class PilotPointTests
+    {
+        [Fact]
+        public void CreatePilotPointsWizardMakesASetWithItsRangesAndRefusesAnEmptyName()
+        {
+            Host host = TestHost.Start();
+            FormWizard wizard = OpenWizard(() => TestHost.Action(host.PestModel.PestParameters, "Create Pilot Point Data").Execute(null));
+            Assert.Equal("Create Pilot Points", wizard.Text);
+
+            List<string> refused = TestHost.Answering(DialogResult.OK, wizard.Next);
+            Assert.Equal(0, wizard.CurrentIndex);
+            Assert.Contains("Give the new pilot point set a name.", refused.Single());
+
+            Find<ComboBox>(wizard, "cmbPointData").SelectedIndex = 0;
+            Find<TextBox>(wizard, "txtNewName").Text = "Sample set";
+            wizard.Next();
+            Find<CheckBox>(wizard, "chkUse_kx").Checked = true;
+            Find<TextBox>(wizard, "txtMin_kx").Text = "0.001";
+            Find<CheckBox>(wizard, "chkUse_ss").Checked = true;
+            wizard.Next();
+
+            PilotPointPlugin set = host.PilotPointSets().Single();
+            Assert.Equal("Sample set", set.Caption);
+            Assert.Equal(9, set.Count);
+            Assert.Equal(new[] { "kx 0.001..100000", "ss 0..1" }, set.ParamRanges.Select(r => r.ParamType + " " + r.Min + ".." + r.Max));
+            Assert.Equal(new[] { "kx", "ss" }, host.Parameters().Select(p => p.ParamType));
+        }
+
+        [Fact]
+        public void GapInfillingSavesASetPerZoneForTheParameterAndRefusesABadDistance()
+        {
+            Host host = TestHost.Start();
+            PestParameterPlugin kx = ParameterOfSet(host, "kx");
+
+            FormWizard wizard = GenerationWizard(host, kx, "rdbGapInfilling");
+            Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "-5";
+            Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            List<string> refused = TestHost.Answering(DialogResult.OK, wizard.Next);
+            Assert.Equal(new[] { "The maximum distance must be a positive number." }, refused);
+            Assert.Single(host.PilotPointSets());
+
+            wizard = GenerationWizard(host, kx, "rdbGapInfilling");
+            Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "500";
+            Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            wizard.Next();
+
+            PilotPointPlugin infilled = host.PilotPointSets().Last();
+            Assert.Equal("Hydraulic conductivity in x_Aquifer_GapInfilling", infilled.Caption);
+            Assert.True(infilled.IsParamDefined("kx"));
+            // Tiles of 250 m from the zone's corner: those holding a raw point at 150, 500 or 850 m
+            // get none, the others a point a quarter tile in.
+            Assert.Equal(new[] { "125 375", "375 125", "375 375", "375 625", "375 875", "625 375", "875 375" },
+                Enumerable.Range(0, infilled.Count).Select(i => infilled.GetPoint(i).X + " " + infilled.GetPoint(i).Y).OrderBy(s => s));
+        }
+
+        [Fact]
+        public void AZoneWithoutGapsGivesNoSet()
+        {
+            Host host = TestHost.Start();
+            PestParameterPlugin kx = ParameterOfSet(host, "kx");
+
+            FormWizard wizard = GenerationWizard(host, kx, "rdbGapInfilling");
+            Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "2000";
+            Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            wizard.Next();
+
+            Assert.Single(host.PilotPointSets());
+        }
+
+        [Fact]
+        public void TriangulationSavesTheCentroidsOfTheTrianglesOfTheZonesPilotPoints()
+        {
+            TestHost.RunInOwnProcess(typeof(PilotPointTests), nameof(Triangulation));
+        }
+
+        /// <summary>
+        /// The triangulation runs tr.exe from the folder of the running program, so it runs in a
+        /// process of the test program.
+        /// </summary>
+        public static void Triangulation()
+        {
+            Host host = TestHost.Start();
+            PestParameterPlugin kx = ParameterOfSet(host, "kx");
+
+            FormWizard wizard = GenerationWizard(host, kx, "rdbTriangulation");
+            Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            wizard.Next();
+
+            PilotPointPlugin centroids = host.PilotPointSets().Last();
+            Assert.Equal("Hydraulic conductivity in x_Aquifer_Triangulation", centroids.Caption);
+            // The zone's 4 corners and its 9 points make 2 * 13 - 4 - 2 = 20 triangles.
+            Assert.Equal(20, centroids.Count);
+            IPoint first = centroids.GetPoint(0);
+            Assert.True(host.Sample.Aquifer.IsInside(first.X, first.Y, first.Z));
+            Assert.Equal((100 + 0.01 * first.X) / 2, first.Z, 6);
+        }
+
+        [Fact]
+        public void TriangulationRefusesFewerThanThreePointsInTheZone()
+        {
+            Host host = TestHost.Start();
+            PointListData two = new PointListData();
+            two.Add(new PointData(100, 100, 50));
+            two.Add(new PointData(900, 900, 50));
+            PestParameterPlugin kx = ParameterOfSet(host, two, "kx");
+
+            FormWizard wizard = GenerationWizard(host, kx, "rdbTriangulation");
+            Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            List<string> refused = TestHost.Answering(DialogResult.OK, wizard.Next);
+
+            Assert.Equal(new[] { "The zone holds too few pilot points to triangulate." }, refused);
+            Assert.Single(host.PilotPointSets());
+        }
+
+        [Fact]
+        public void RangesOutsideATypesBoundsAreRefused()
+        {
+            PilotPointPlugin pilotPoint = new PilotPointPlugin();
+
+            Assert.Throws<ArgumentException>(() => pilotPoint.AddParameter("kx", PestRangeMethod.ManuallySpecified, 1e-13, 1));
+            Assert.Throws<ArgumentException>(() => pilotPoint.AddParameter("sy", PestRangeMethod.ManuallySpecified, 0, 2));
+            Assert.Throws<ArgumentException>(() => pilotPoint.AddParameter("h", PestRangeMethod.ManuallySpecified, 0, 1));
+            pilotPoint.AddParameter("ss", PestRangeMethod.ManuallySpecified, 0, 1);
+            Assert.Equal(new[] { "ss" }, pilotPoint.Parameters);
+        }
+
+        [Fact]
+        public void ThePilotPointCollectionKeepsItsSetsChildrenAndStakeholders()
+        {
+            Host host = TestHost.Start();
+            PilotPointsCollectionPlugin collection = (PilotPointsCollectionPlugin)host.PestModel.PilotPoints;
+            PilotPointPlugin used = ParameterTests.PilotPointSet(host, "kx");
+            PilotPointPlugin unused = ParameterTests.PilotPointSet(host);
+
+            Send(Event_Type.OBJECT_DELETED, Event_Attr_List.OBJECT, used);
+            Send(Event_Type.OBJECT_DELETED, Event_Attr_List.OBJECT, unused);
+            Assert.Equal(new[] { used.Id }, host.PilotPointSets().Select(p => p.Id));
+
+            Guid child = Guid.NewGuid();
+            List<IEvent> registered = TestHost.Recording(() =>
+            {
+                Send(Event_Type.CHILD_CREATED, Event_Attr_List.PARENT_ID, host.Sample.PestRun.Id, Event_Attr_List.CHILDREN, new List<Guid> { Guid.NewGuid() });
+                Send(Event_Type.CHILD_CREATED, Event_Attr_List.PARENT_ID, host.Sample.ModflowModel.Id, Event_Attr_List.CHILDREN, new List<Guid> { child });
+            }, Event_Type.REGISTER_STAKEHOLDER);
+            Assert.Equal(new object[] { child }, registered.Select(e => e.GetAttribute(Event_Attr_List.STAKEHOLDER_ID)).ToArray());
+            Assert.Equal(1, ((IPluginContainer)collection).ItemCount);
+
+            Send(Event_Type.DELETE_STAKEHOLDER, Event_Attr_List.STAKEHOLDER_ID, child);
+            Assert.Equal(0, ((IPluginContainer)collection).ItemCount);
+        }
+
+        [Fact]
+        public void APilotPointsDeleteRemovesTheChosenParameterAndGivesItsPoints()
+        {
+            Host host = TestHost.Start();
+            PestParameterPlugin kx = ParameterOfSet(host, "kx");
+            PilotPointPlugin set = host.PilotPointSets().Single();
+            host.ChooseParameterToDelete = pilotPoint => kx;
+
+            TestHost.Action(set, "Delete").Execute(null);
+
+            Assert.Empty(set.Parameters);
+            Assert.Empty(host.PilotPointSets());
+            object[] points = set.GetObject("Point");
+            Assert.Equal(9, ((double[])points[0]).Length);
+            Assert.Equal(new[] { "X", "Y", "Z", "Primary", "Parts", "Key/0D" }, (string[])set.GetObject("Point/Schema")[1]);
+        }
+
+        /// <summary>
+        /// The PEST parameter of the type, made for a pilot point set of the sample's raw points.
+        /// </summary>
+        private static PestParameterPlugin ParameterOfSet(Host host, string type)
+        {
+            return ParameterOfSet(host, host.Sample.RawPoints, type);
+        }
+
+        private static PestParameterPlugin ParameterOfSet(Host host, IPoints points, string type)
+        {
+            ParameterTests.ParametersChanged(host.Sample.ConceptualModel.Id, ParameterTests.PilotPointSet(host, points, type));
+            return host.Parameters().Single(p => p.ParamType == type);
+        }
+
+        /// <summary>
+        /// The parameter's pilot point generation wizard, on its second page with the method chosen.
+        /// </summary>
+        private static FormWizard GenerationWizard(Host host, PestParameterPlugin parameter, string method)
+        {
+            FormWizard wizard = OpenWizard(() => TestHost.Action(parameter, "Generate PilotPoints for zones").Execute(null));
+            Find<RadioButton>(wizard, method).Checked = true;
+            wizard.Next();
+            return wizard;
+        }
+
+        private static FormWizard OpenWizard(Action open)
+        {
+            foreach (FormWizard old in Application.OpenForms.OfType<FormWizard>().ToList())
+            {
+                old.Close();
+            }
+            open();
+            return Application.OpenForms.OfType<FormWizard>().Single();
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        private static void Send(Event_Type type, params object[] attributes)
+        {
+            Event sent = new Event(null, type);
+            for (int i = 0; i < attributes.Length; i += 2)
+            {
+                sent.SetAttribute((Event_Attr_List)attributes[i], attributes[i + 1]);
+            }
+            MessageBus.Instance().SendEvent(sent);
+        }
+    }
+}
