@@ -17,6 +17,8 @@ using Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin;
 using Velroren.Welnenex.AquaMod.Business.Utils;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.AquaMod.Storage;
+using Velroren.Welnenex.AquaMod.Workflow;
+using Velroren.Welnenex.Aqualego.Business.DomainModel.Pest;
 
 namespace PestHost
 {
@@ -197,6 +199,36 @@ namespace PestHost
             if (TreeChanged != null)
             {
                 TreeChanged(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The PEST run settings: a wizard over the PEST model's two pages.
+        /// </summary>
+        public FormWizard PestRunSettings()
+        {
+            WizardController controller = new WizardController();
+            controller.Add((WizardState)PestModel.TranslationPestState(1));
+            controller.Add((WizardState)PestModel.TranslationPestState(2));
+            FormWizard wizard = new FormWizard(new LightWeightSettings()) { WizardService = controller, Text = "PEST run settings" };
+            wizard.Show();
+            return wizard;
+        }
+
+        /// <summary>
+        /// Writes the PEST input of the MODFLOW model into its run folder; a failure is shown and
+        /// gives no project.
+        /// </summary>
+        public PestProject WritePestInput()
+        {
+            try
+            {
+                return new PestInput(this).Write();
+            }
+            catch (Exception ex)
+            {
+                Util.ShowErrorMsg(ex.Message);
+                return null;
             }
         }
 

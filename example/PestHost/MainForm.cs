@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin;
 using Velroren.Welnenex.AquaMod.Business.Utils;
 using Velroren.Welnenex.AquaMod.Interface;
+using Velroren.Welnenex.Aqualego.Business.DomainModel.Pest;
 
 namespace PestHost
 {
@@ -25,6 +28,8 @@ namespace PestHost
 
             MenuStrip menu = new MenuStrip();
             ToolStripMenuItem project = new ToolStripMenuItem("Project");
+            project.DropDownItems.Add("PEST run settings...", null, (s, e) => host.PestRunSettings().Owner = this);
+            project.DropDownItems.Add("Write PEST input", null, (s, e) => WritePestInput());
             project.DropDownItems.Add("Save project...", null, (s, e) => SaveProject());
             project.DropDownItems.Add("Open project...", null, (s, e) => OpenProject());
             project.DropDownItems.Add("Exit", null, (s, e) => Close());
@@ -153,6 +158,35 @@ namespace PestHost
                 Util.ShowErrorMsg(ex.Message);
             }
             RefreshTree();
+        }
+
+        /// <summary>
+        /// Writes the PEST input and lists what the PEST project holds.
+        /// </summary>
+        private void WritePestInput()
+        {
+            PestProject pest = m_host.WritePestInput();
+            if (pest == null)
+            {
+                return;
+            }
+            StringBuilder text = new StringBuilder();
+            text.AppendLine("Parameter groups: " + string.Join(", ", pest.B_ParameterGroups.ParameterGroups.Select(g => g.Pargpnme)));
+            foreach (Parameter parameter in pest.C_Parameters.Parameters)
+            {
+                text.AppendLine(string.Format("Parameter {0} {1} zone {2} {3} {4} [{5}, {6}] tied to {7}", parameter.ParNme, parameter.ParType,
+                    parameter.ParZone, parameter.ParTrans, parameter.ParVal, parameter.ParLBnd, parameter.ParUBnd, parameter.TiedTo));
+            }
+            text.AppendLine("Observation groups: " + string.Join(", ", pest.D_ObservationGroupSection.ObservationGroups.Select(g => g.ObgNme)));
+            foreach (Observation observation in pest.E_Observations.Observations)
+            {
+                text.AppendLine(string.Format("Observation {0} {1} {2} weight {3}", observation.ObsNme, observation.ObgNme, observation.ObsVal, observation.Weight));
+            }
+            using (Form summary = new Form { Text = "PEST input", ClientSize = new System.Drawing.Size(600, 400) })
+            {
+                summary.Controls.Add(new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill, Text = text.ToString() });
+                summary.ShowDialog(this);
+            }
         }
 
         private void SaveProject()

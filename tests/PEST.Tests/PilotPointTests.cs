@@ -25,12 +25,12 @@ namespace PEST.Tests
             Assert.Equal(0, wizard.CurrentIndex);
             Assert.Contains("Give the new pilot point set a name.", refused.Single());
 
-            Find<ComboBox>(wizard, "cmbPointData").SelectedIndex = 0;
-            Find<TextBox>(wizard, "txtNewName").Text = "Sample set";
+            TestHost.Find<ComboBox>(wizard, "cmbPointData").SelectedIndex = 0;
+            TestHost.Find<TextBox>(wizard, "txtNewName").Text = "Sample set";
             wizard.Next();
-            Find<CheckBox>(wizard, "chkUse_kx").Checked = true;
-            Find<TextBox>(wizard, "txtMin_kx").Text = "0.001";
-            Find<CheckBox>(wizard, "chkUse_ss").Checked = true;
+            TestHost.Find<CheckBox>(wizard, "chkUse_kx").Checked = true;
+            TestHost.Find<TextBox>(wizard, "txtMin_kx").Text = "0.001";
+            TestHost.Find<CheckBox>(wizard, "chkUse_ss").Checked = true;
             wizard.Next();
 
             PilotPointPlugin set = host.PilotPointSets().Single();
@@ -47,15 +47,15 @@ namespace PEST.Tests
             PestParameterPlugin kx = ParameterOfSet(host, "kx");
 
             FormWizard wizard = GenerationWizard(host, kx, "rdbGapInfilling");
-            Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "-5";
-            Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            TestHost.Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "-5";
+            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
             List<string> refused = TestHost.Answering(DialogResult.OK, wizard.Next);
             Assert.Equal(new[] { "The maximum distance must be a positive number." }, refused);
             Assert.Single(host.PilotPointSets());
 
             wizard = GenerationWizard(host, kx, "rdbGapInfilling");
-            Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "500";
-            Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            TestHost.Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "500";
+            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
             wizard.Next();
 
             PilotPointPlugin infilled = host.PilotPointSets().Last();
@@ -74,8 +74,8 @@ namespace PEST.Tests
             PestParameterPlugin kx = ParameterOfSet(host, "kx");
 
             FormWizard wizard = GenerationWizard(host, kx, "rdbGapInfilling");
-            Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "2000";
-            Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            TestHost.Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "2000";
+            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
             wizard.Next();
 
             Assert.Single(host.PilotPointSets());
@@ -91,13 +91,13 @@ namespace PEST.Tests
         /// The triangulation runs tr.exe from the folder of the running program, so it runs in a
         /// process of the test program.
         /// </summary>
-        public static void Triangulation()
+        internal static void Triangulation()
         {
             Host host = TestHost.Start();
             PestParameterPlugin kx = ParameterOfSet(host, "kx");
 
             FormWizard wizard = GenerationWizard(host, kx, "rdbTriangulation");
-            Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
             wizard.Next();
 
             PilotPointPlugin centroids = host.PilotPointSets().Last();
@@ -119,7 +119,7 @@ namespace PEST.Tests
             PestParameterPlugin kx = ParameterOfSet(host, two, "kx");
 
             FormWizard wizard = GenerationWizard(host, kx, "rdbTriangulation");
-            Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
             List<string> refused = TestHost.Answering(DialogResult.OK, wizard.Next);
 
             Assert.Equal(new[] { "The zone holds too few pilot points to triangulate." }, refused);
@@ -200,7 +200,7 @@ namespace PEST.Tests
         private static FormWizard GenerationWizard(Host host, PestParameterPlugin parameter, string method)
         {
             FormWizard wizard = OpenWizard(() => TestHost.Action(parameter, "Generate PilotPoints for zones").Execute(null));
-            Find<RadioButton>(wizard, method).Checked = true;
+            TestHost.Find<RadioButton>(wizard, method).Checked = true;
             wizard.Next();
             return wizard;
         }
@@ -213,11 +213,6 @@ namespace PEST.Tests
             }
             open();
             return Application.OpenForms.OfType<FormWizard>().Single();
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
         }
 
         private static void Send(Event_Type type, params object[] attributes)

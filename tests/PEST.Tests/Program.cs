@@ -13,7 +13,7 @@ namespace PEST.Tests
         {
             try
             {
-                Type.GetType(args[0]).GetMethod(args[1]).Invoke(null, null);
+                Type.GetType(args[0]).GetMethod(args[1], BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
                 return 0;
             }
             catch (TargetInvocationException ex)

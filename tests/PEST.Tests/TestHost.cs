@@ -85,7 +85,7 @@ namespace PEST.Tests
         }
 
         /// <summary>
-        /// Runs the static method in a process of the test program, started as Mono starts a program.
+        /// Runs the internal static method in a process of the test program, started as Mono starts a program.
         /// </summary>
         public static void RunInOwnProcess(Type type, string method)
         {
@@ -100,6 +100,11 @@ namespace PEST.Tests
                 process.WaitForExit();
                 Assert.True(process.ExitCode == 0, errors);
             }
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
         }
 
         public static object Field(object obj, string name)
