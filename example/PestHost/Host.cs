@@ -211,6 +211,9 @@ namespace PestHost
             controller.Add((WizardState)PestModel.TranslationPestState(1));
             controller.Add((WizardState)PestModel.TranslationPestState(2));
             FormWizard wizard = new FormWizard(new LightWeightSettings()) { WizardService = controller, Text = "PEST run settings" };
+            // Room for the first page above the wizard's buttons, as for the module's wizards.
+            Control firstPage = (Control)controller.States[0].Control;
+            wizard.ClientSize = new System.Drawing.Size(firstPage.Width, firstPage.Height + 68);
             wizard.Show();
             return wizard;
         }

@@ -32,16 +32,8 @@ namespace Csla
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class TransactionalAttribute : Attribute
     {
-        private TransactionalTypes m_transactionType;
-
         public TransactionalAttribute(TransactionalTypes transactionType)
         {
-            m_transactionType = transactionType;
-        }
-
-        public TransactionalTypes TransactionType
-        {
-            get { return m_transactionType; }
         }
     }
 }

@@ -55,8 +55,7 @@ namespace Csla
         #region Save
 
         /// <summary>
-        /// Saves the object through its own DataPortal_Insert, DataPortal_Update or
-        /// DataPortal_DeleteSelf, and returns it.
+        /// Saves the object through its own DataPortal_Insert or DataPortal_Update, and returns it.
         /// </summary>
         public T Save()
         {

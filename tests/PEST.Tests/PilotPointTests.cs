@@ -46,17 +46,10 @@ namespace PEST.Tests
             Host host = TestHost.Start();
             PestParameterPlugin kx = ParameterOfSet(host, "kx");
 
-            FormWizard wizard = GenerationWizard(host, kx, "rdbGapInfilling");
-            TestHost.Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "-5";
-            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
-            List<string> refused = TestHost.Answering(DialogResult.OK, wizard.Next);
-            Assert.Equal(new[] { "The maximum distance must be a positive number." }, refused);
+            Assert.Equal(new[] { "The maximum distance must be a positive number." }, GapInfilling(host, kx, "-5"));
             Assert.Single(host.PilotPointSets());
 
-            wizard = GenerationWizard(host, kx, "rdbGapInfilling");
-            TestHost.Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "500";
-            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
-            wizard.Next();
+            Assert.Empty(GapInfilling(host, kx, "500"));
 
             PilotPointPlugin infilled = host.PilotPointSets().Last();
             Assert.Equal("Hydraulic conductivity in x_Aquifer_GapInfilling", infilled.Caption);
@@ -73,11 +66,7 @@ namespace PEST.Tests
             Host host = TestHost.Start();
             PestParameterPlugin kx = ParameterOfSet(host, "kx");
 
-            FormWizard wizard = GenerationWizard(host, kx, "rdbGapInfilling");
-            TestHost.Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "2000";
-            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
-            wizard.Next();
-
+            Assert.Empty(GapInfilling(host, kx, "2000"));
             Assert.Single(host.PilotPointSets());
         }
 
@@ -203,6 +192,17 @@ namespace PEST.Tests
             TestHost.Find<RadioButton>(wizard, method).Checked = true;
             wizard.Next();
             return wizard;
+        }
+
+        /// <summary>
+        /// Fills the first zone's gaps at the distance given; returns the messages shown.
+        /// </summary>
+        private static List<string> GapInfilling(Host host, PestParameterPlugin parameter, string distance)
+        {
+            FormWizard wizard = GenerationWizard(host, parameter, "rdbGapInfilling");
+            TestHost.Find<TextBox>(wizard, "textBoxInfillingDistance").Text = distance;
+            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            return TestHost.Answering(DialogResult.OK, wizard.Next);
         }
 
         private static FormWizard OpenWizard(Action open)

@@ -53,11 +53,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin
             return m_volumes[index];
         }
 
-        public void AddVolume(BaseVolume volume)
-        {
-            m_volumes.Add(volume);
-        }
-
         /// <summary>
         /// Inside the boundary of one of its structural zones and between the zone's vertical limits
         /// there.

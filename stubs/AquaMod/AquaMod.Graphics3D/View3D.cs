@@ -18,6 +18,7 @@ namespace Velroren.Welnenex.AquaMod.Graphics3D
         {
             Id = Guid.NewGuid();
             m_list.Dock = DockStyle.Fill;
+            m_list.DisplayMember = "Caption";
             Controls.Add(m_list);
         }
 

@@ -178,6 +178,11 @@ namespace Velroren.Welnenex.AquaMod.Workflow
                 {
                     ClientSize = new Size(control.DefaultSize.Width, control.DefaultSize.Height + m_buttonBarHeight);
                 }
+                else
+                {
+                    // A page without a size of its own gets at least the room it was laid out in.
+                    ClientSize = new Size(Math.Max(ClientSize.Width, control.Width), Math.Max(ClientSize.Height, control.Height + m_buttonBarHeight));
+                }
                 control.Dock = DockStyle.Fill;
                 pnlState.Controls.Add(control);
                 control.Initialize();

@@ -12,11 +12,6 @@ namespace Portal.Infrastructure.Interface
         private static readonly IUnityContainer m_rootContainer = new UnityContainer();
         private static IUnityContainer m_projectContainer = m_rootContainer.CreateChildContainer();
 
-        public static IUnityContainer RootContainer
-        {
-            get { return m_rootContainer; }
-        }
-
         public static IUnityContainer ProjectContainer
         {
             get { return m_projectContainer; }

@@ -1,5 +1,5 @@
 // Stand-in for CSLA .NET: the non-generic part of an editable business object - its
-// new/dirty/deleted state, its validation rules, its field manager, cloning, and the save
+// new/dirty state, its validation rules, its field manager, cloning, and the save
 // step that the data portal methods of the object itself carry out.
 using System;
 using System.Collections.Generic;
@@ -22,8 +22,6 @@ namespace Csla.Core
         private bool m_isNew = true;
         [NotUndoable]
         private bool m_isDirty = true;
-        [NotUndoable]
-        private bool m_isDeleted;
 
         [NonSerialized, NotUndoable]
         private ValidationRules m_validationRules;
@@ -34,39 +32,6 @@ namespace Csla.Core
 
         #region State
 
-        /// <summary>
-        /// True until the object has been fetched from or saved to the data store.
-        /// </summary>
-        public bool IsNew
-        {
-            get { return m_isNew; }
-        }
-
-        /// <summary>
-        /// True when the object has changes not yet saved.
-        /// </summary>
-        public bool IsDirty
-        {
-            get { return m_isDirty; }
-        }
-
-        /// <summary>
-        /// True when the object is marked for deletion by the next <c>Save()</c>.
-        /// </summary>
-        public bool IsDeleted
-        {
-            get { return m_isDeleted; }
-        }
-
-        /// <summary>
-        /// Marks the object for deletion; the next <c>Save()</c> calls DataPortal_DeleteSelf.
-        /// </summary>
-        public void Delete()
-        {
-            m_isDeleted = true;
-            MarkDirty();
-        }
-
         protected void MarkDirty()
         {
             m_isDirty = true;
@@ -75,7 +40,6 @@ namespace Csla.Core
         protected internal void MarkNew()
         {
             m_isNew = true;
-            m_isDeleted = false;
             MarkDirty();
         }
 
@@ -181,10 +145,8 @@ namespace Csla.Core
         protected abstract void DataPortal_DeleteSelf();
 
         /// <summary>
-        /// Saves the object when it is dirty: a deleted object through DataPortal_DeleteSelf
-        /// (it is new again afterwards), a new one through DataPortal_Insert, an old one through
-        /// DataPortal_Update (both leave it old and clean). Throws ValidationException when the
-        /// rules of an object that is not deleted are broken.
+        /// Saves the object when it is dirty, after checking its rules: a new one through
+        /// DataPortal_Insert, an old one through DataPortal_Update; both leave it old and clean.
         /// </summary>
         internal void SaveObject()
         {
@@ -192,23 +154,7 @@ namespace Csla.Core
             {
                 return;
             }
-            if (m_isDeleted)
-            {
-                if (!m_isNew)
-                {
-                    DataPortal_DeleteSelf();
-                }
-                MarkNew();
-                return;
-            }
-
             ValidationRules.CheckRules();
-            if (!ValidationRules.IsValid)
-            {
-                throw new ValidationException("Object is not valid and can not be saved: " +
-                    ValidationRules.BrokenRulesText);
-            }
-
             if (m_isNew)
             {
                 DataPortal_Insert();

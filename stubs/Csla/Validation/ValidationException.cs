@@ -1,4 +1,5 @@
-// Stand-in for CSLA .NET: thrown by Save() when the object's validation rules are broken.
+// Stand-in for CSLA .NET: the exception Save() throws when the object's validation rules are
+// broken.
 using System;
 
 namespace Csla.Validation
@@ -6,9 +7,5 @@ namespace Csla.Validation
     [Serializable]
     public class ValidationException : Exception
     {
-        public ValidationException(string message)
-            : base(message)
-        {
-        }
     }
 }
