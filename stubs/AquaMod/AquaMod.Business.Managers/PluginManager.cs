@@ -156,6 +156,17 @@ namespace Velroren.Welnenex.AquaMod.Business.Managers
         }
 
         /// <summary>
+        /// The ids of the object's parent, its parent's parent and so on.
+        /// </summary>
+        public IEnumerable<Guid> GetAncestors(Guid id)
+        {
+            for (Guid parent = GetParent(id); parent != Guid.Empty; parent = GetParent(parent))
+            {
+                yield return parent;
+            }
+        }
+
+        /// <summary>
         /// The ids of the object's model items and contained plug-ins, less those the host placed
         /// under another parent, and of the objects the host placed under it.
         /// </summary>

@@ -172,17 +172,12 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins
 
         public double GetMinZ()
         {
-            return Math.Min(Math.Min(Corner(GetMinX(), GetMinY()), Corner(GetMaxX(), GetMinY())), Math.Min(Corner(GetMinX(), GetMaxY()), Corner(GetMaxX(), GetMaxY())));
+            return Math.Min(Math.Min(GetValue(GetMinX(), GetMinY()), GetValue(GetMaxX(), GetMinY())), Math.Min(GetValue(GetMinX(), GetMaxY()), GetValue(GetMaxX(), GetMaxY())));
         }
 
         public double GetMaxZ()
         {
-            return Math.Max(Math.Max(Corner(GetMinX(), GetMinY()), Corner(GetMaxX(), GetMinY())), Math.Max(Corner(GetMinX(), GetMaxY()), Corner(GetMaxX(), GetMaxY())));
-        }
-
-        private double Corner(double x, double y)
-        {
-            return GetValue(x, y);
+            return Math.Max(Math.Max(GetValue(GetMinX(), GetMinY()), GetValue(GetMaxX(), GetMinY())), Math.Max(GetValue(GetMinX(), GetMaxY()), GetValue(GetMaxX(), GetMaxY())));
         }
     }
 

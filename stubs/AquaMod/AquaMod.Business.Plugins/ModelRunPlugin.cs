@@ -1,6 +1,7 @@
 // Stand-in for the host application: a model run (a MODFLOW model or a PEST run) with its start date,
 // conceptual model, grid and inputs, and the gridded inputs of a run.
 using System;
+using System.Linq;
 using Portal.Infrastructure.Interface;
 using Velroren.Welnenex.AquaMod.Business.Managers;
 using Velroren.Welnenex.AquaMod.Interface;
@@ -25,15 +26,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins
         /// </summary>
         public bool IsChild(Guid id)
         {
-            PluginManager manager = (PluginManager)Container.GetService<IPluginManager>();
-            for (Guid parent = manager.GetParent(id); parent != Guid.Empty; parent = manager.GetParent(parent))
-            {
-                if (parent == Id)
-                {
-                    return true;
-                }
-            }
-            return false;
+            return ((PluginManager)Container.GetService<IPluginManager>()).GetAncestors(id).Contains(Id);
         }
     }
 

@@ -27,15 +27,11 @@ namespace Velroren.Welnenex.AquaMod.Business.Utils
         /// </summary>
         public static Guid FindAncestor(Guid id, PluginType type)
         {
-            for (Guid parent = Manager.GetParent(id); parent != Guid.Empty; parent = Manager.GetParent(parent))
+            return Manager.GetAncestors(id).FirstOrDefault(parent =>
             {
                 IPlugin plugin = Manager.GetObjectById(parent) as IPlugin;
-                if (plugin != null && plugin.Type == type)
-                {
-                    return parent;
-                }
-            }
-            return Guid.Empty;
+                return plugin != null && plugin.Type == type;
+            });
         }
 
         /// <summary>
@@ -78,15 +74,12 @@ namespace Velroren.Welnenex.AquaMod.Business.Utils
         /// </summary>
         public static double GetStartDate(Guid id)
         {
-            for (Guid parent = Manager.GetParent(id); parent != Guid.Empty; parent = Manager.GetParent(parent))
+            ModelRunPlugin run = Manager.GetAncestors(id).Select(parent => Manager.GetObjectById(parent)).OfType<ModelRunPlugin>().FirstOrDefault();
+            if (run == null)
             {
-                ModelRunPlugin run = Manager.GetObjectById(parent) as ModelRunPlugin;
-                if (run != null)
-                {
-                    return CalendarConverter.Gregorian2ModifiedJulian(run.StartDate);
-                }
+                throw new ArgumentException(String.Format("Object {0} lies in no model run", id));
             }
-            throw new ArgumentException(String.Format("Object {0} lies in no model run", id));
+            return CalendarConverter.Gregorian2ModifiedJulian(run.StartDate);
         }
 
         private static ModelRunPlugin Run(Guid runId)
