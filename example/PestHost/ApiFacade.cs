@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Portal.Infrastructure.Interface;
+using Velroren.Welnenex.AquaMod.Backbone;
 using Velroren.Welnenex.AquaMod.Business.Managers;
 using Velroren.Welnenex.AquaMod.Business.PEST;
 using Velroren.Welnenex.AquaMod.Business.Plugins;
@@ -17,8 +18,8 @@ using Keys = Portal.Infrastructure.Interface.Constants.ApiKeys;
 namespace PestHost
 {
     /// <summary>
-    /// The host's request channel: it records every request and answers the two the PEST module
-    /// makes: deleting a model run, and (action 128) making an observation group of a well set.
+    /// The host's request channel: it records every request and carries out the two the PEST
+    /// module makes: deleting a model run, and (action 128) making an observation group of a well set.
     /// </summary>
     public class ApiFacade : IApiFacade
     {
@@ -49,7 +50,37 @@ namespace PestHost
                 AddWells(group, (WellsDataPlugin)m_plugins.GetObjectById((Guid)parameters[Keys.wellId]));
                 return new Dictionary<string, object> { { key, group.Id } };
             }
+            if (action == (int)CommandID.CmdDeleteModelRun)
+            {
+                Delete(m_plugins.GetObjectById((Guid)parameters[Keys.modelRunId]));
+            }
             return null;
+        }
+
+        /// <summary>
+        /// Removes the object and what lies below it from the plug-in manager and from the models
+        /// that hold them; the host's MODEL_REMOVE handling tells the collections and the tree.
+        /// </summary>
+        private void Delete(object item)
+        {
+            if (item == null)
+            {
+                return;
+            }
+            Guid id = ((IIdentifiable)item).Id;
+            List<Guid> children = m_plugins.GetChildren(item);
+            foreach (Guid holder in m_plugins.GetHolders(id))
+            {
+                PluginManager.ModelOf(m_plugins.GetObjectById(holder)).Remove(id);
+            }
+            m_plugins.Delete(id, true);
+            Event removed = new Event(this, Event_Type.MODEL_REMOVE);
+            removed.SetAttribute(Event_Attr_List.REMOVE_ID, id);
+            MessageBus.Instance().SendEvent(removed);
+            foreach (Guid child in children)
+            {
+                Delete(m_plugins.GetObjectById(child));
+            }
         }
 
         /// <summary>
@@ -73,7 +104,8 @@ namespace PestHost
         }
 
         /// <summary>
-        /// Adds a point per well of the group's type, holding the well's observations.
+        /// Adds a point per well of the group's type, holding the well's observations; the point has
+        /// the well's id and replaces the one the well had.
         /// </summary>
         private static void AddWells(ObservationsDataPlugin group, WellsDataPlugin wells)
         {
@@ -86,7 +118,7 @@ namespace PestHost
                 }
                 IPoints screen = well.Screen.Parts[0];
                 ObservationPoint point = new ObservationPoint();
-                point.Id = Guid.NewGuid();
+                point.Id = well.Id;
                 point.Caption = well.Caption;
                 point.X = (screen.GetPoint(0).X + screen.GetPoint(1).X) / 2;
                 point.Y = (screen.GetPoint(0).Y + screen.GetPoint(1).Y) / 2;
@@ -98,6 +130,7 @@ namespace PestHost
                     observation.Caption = well.Caption + "_" + (point.ObservationCount + 1);
                     point.AddObservation(observation.Id, observation);
                 }
+                group.RemoveObservationPoint(point.Id);
                 group.AddObservationPoint(point.Id, point);
             }
         }

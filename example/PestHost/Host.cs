@@ -301,12 +301,13 @@ namespace PestHost
 
         /// <summary>
         /// Reads the store from the file; the project's objects with the ids stored are read back
-        /// from it in place of the ones open.
+        /// from it in place of the ones open, also in the models that held those.
         /// </summary>
         public void OpenProject(string fileName)
         {
             Persistence.Instance.LoadFromFile(fileName);
             Guid pestModelId = ((IIdentifiable)PestModel).Id;
+            Dictionary<Guid, List<Guid>> holders = Persistence.Instance.Ids.ToDictionary(id => id, Plugins.GetHolders);
             foreach (Guid id in Persistence.Instance.Ids)
             {
                 Plugins.Delete(id, true);
@@ -323,6 +324,18 @@ namespace PestHost
                 else
                 {
                     Plugins.Add(plugin);
+                }
+            }
+            foreach (KeyValuePair<Guid, List<Guid>> held in holders)
+            {
+                object plugin = Plugins.GetObjectById(held.Key);
+                foreach (IModel model in held.Value.Select(Plugins.GetObjectById).Select(PluginManager.ModelOf))
+                {
+                    if (!Enumerable.Range(0, model.Count).Any(i => model.GetObjectByIndex(i) == plugin))
+                    {
+                        model.Remove(held.Key);
+                        model.Add(plugin);
+                    }
                 }
             }
             OnTreeChanged();

@@ -100,16 +100,20 @@ namespace PestHost
         }
 
         /// <summary>
-        /// Lets the user edit the object's caption in the tree.
+        /// Lets the user edit the object's caption in the tree, once the tree shows what the
+        /// action that asked has done.
         /// </summary>
         private void Rename(object item)
         {
-            TreeNode node = Find(m_tree.Nodes, item);
-            if (node != null)
+            BeginInvoke((Action)(() =>
             {
-                m_tree.LabelEdit = true;
-                node.BeginEdit();
-            }
+                TreeNode node = Find(m_tree.Nodes, item);
+                if (node != null)
+                {
+                    m_tree.LabelEdit = true;
+                    node.BeginEdit();
+                }
+            }));
         }
 
         private static TreeNode Find(TreeNodeCollection nodes, object item)

@@ -69,20 +69,18 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         m_isMidPoint = midPoint;
         m_isCentroidPoint = centroidPoint;
         DefinitionMethod dm = m_propertyZone.Method;         
-        // Only the structure-surfaces method sets a boundary, taken from the first structural
-        // zone. For the constant method, or with no structural zones, the boundary stays null and
-        // ProcessRawData fails.
+        // The boundary is taken from the first structural zone. With no structural zones it stays
+        // null and ProcessRawData fails.
         switch (dm)
         {
           case DefinitionMethod.ElevationSurfaces:
+          case DefinitionMethod.ZoneExtents:
             IList<Guid> zones = ((PropertyZonePlugin)m_propertyZone).StructZones;
             if (zones.Count > 0)
             {
               StructuralZonePlugin zone0 = (StructuralZonePlugin)m_plgManager.GetObjectById(zones[0]);
               m_sourceBoundary = zone0.Boundary;              
             }
-            break;
-          case DefinitionMethod.ZoneExtents:
             break;
         }
         m_path = ServiceManager.Services.Get<IProjectInformationService>().ProjectSettings.DataRepository;

@@ -67,8 +67,19 @@ namespace PEST.Tests
             Host host = TestHost.Start();
             ObservationsDataPlugin group = SampleGroup(host);
 
-            IEvent rename = TestHost.Recording(() => TestHost.Action(group, "Rename").Execute(null), Event_Type.MODEL_ELEMENT_RENAME_EDIT).Single();
-            Assert.Same(group, rename.GetAttribute(Event_Attr_List.SENDER));
+            using (MainForm form = new MainForm(host))
+            {
+                form.Show();
+                form.Tree.SelectedNode = StartTests.Nodes(form.Tree.Nodes).Single(n => n.Tag == group);
+                form.Tree.ContextMenuStrip.Show(form, 0, 0);
+                form.Tree.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Rename").PerformClick();
+                Application.DoEvents();
+                form.Tree.Controls.OfType<TextBox>().Single().Text = "Heads";
+                TreeNode node = StartTests.Nodes(form.Tree.Nodes).Single(n => n.Tag == group);
+                node.EndEdit(false);
+                Assert.Equal("Heads", node.Text);
+                Assert.Equal("Heads", group.Caption);
+            }
 
             IAction delete = TestHost.Action(group, "Delete observations data plugin");
             TestHost.Answering(DialogResult.Cancel, () => delete.Execute(null));
@@ -130,6 +141,7 @@ namespace PEST.Tests
             Guid runId = host.Sample.ModflowModel.Id;
 
             Guid heads = ObservationsPluginCreator.ToObservationPlugin(host.Sample.Wells, runId, 0);
+            Assert.Equal(3, SampleGroup(host).ObservationPointCount);
             Guid concentrations = ObservationsPluginCreator.ToObservationPlugin(host.Sample.ConcentrationWells, runId, 0);
 
             Assert.Equal(new object[] { 128, 128 }, host.Api.Requests.Skip(1).Select(r => r["action"]).ToArray());

@@ -38,7 +38,9 @@ namespace PEST.Tests
             PilotPointPlugin pilotPoint = host.PilotPointSets().Single();
             Assert.Equal(9, pilotPoint.Count);
             Assert.Equal(10, pilotPoint.ParamMax("kx", 0));
-            Assert.Equal(9, host.Plugins.GetPlugins(PluginType.OBSERVATION_DATA).Cast<ObservationsDataPlugin>().Single().Observations.Count);
+            ObservationsDataPlugin group = host.Plugins.GetPlugins(PluginType.OBSERVATION_DATA).Cast<ObservationsDataPlugin>().Single();
+            Assert.Equal(9, group.Observations.Count);
+            Assert.Same(group, host.PestModel.Observations.GetObjectByIndex(0));
         }
 
         [Fact]

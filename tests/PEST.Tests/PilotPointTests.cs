@@ -38,6 +38,19 @@ namespace PEST.Tests
             Assert.Equal(9, set.Count);
             Assert.Equal(new[] { "kx 0.001..100000", "ss 0..1" }, set.ParamRanges.Select(r => r.ParamType + " " + r.Min + ".." + r.Max));
             Assert.Equal(new[] { "kx", "ss" }, host.Parameters().Select(p => p.ParamType));
+
+            // A well set gives its wells' screen mid-points.
+            wizard = OpenWizard(() => TestHost.Action(host.PestModel.PestParameters, "Create Pilot Point Data").Execute(null));
+            ComboBox sources = TestHost.Find<ComboBox>(wizard, "cmbPointData");
+            sources.SelectedIndex = sources.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf("Observation wells");
+            TestHost.Find<TextBox>(wizard, "txtNewName").Text = "Well set";
+            wizard.Next();
+            TestHost.Find<CheckBox>(wizard, "chkUse_kx").Checked = true;
+            wizard.Next();
+            PilotPointPlugin wells = host.PilotPointSets().Last();
+            Assert.Equal("Well set", wells.Caption);
+            Assert.Equal(new[] { "250 250 50", "750 300 50", "500 750 50" },
+                Enumerable.Range(0, wells.Count).Select(i => wells.GetPoint(i).X + " " + wells.GetPoint(i).Y + " " + wells.GetPoint(i).Z));
         }
 
         [Fact]
@@ -84,18 +97,28 @@ namespace PEST.Tests
         {
             Host host = TestHost.Start();
             PestParameterPlugin kx = ParameterOfSet(host, "kx");
+            PointListData inLens = new PointListData();
+            inLens.Add(new PointData(300, 300, 50));
+            inLens.Add(new PointData(400, 300, 50));
+            inLens.Add(new PointData(350, 400, 50));
+            ParameterTests.ParametersChanged(host.Sample.ConceptualModel.Id, ParameterTests.PilotPointSet(host, inLens, "kx"));
 
             FormWizard wizard = GenerationWizard(host, kx, "rdbTriangulation");
-            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
-            wizard.Next();
+            CheckedListBox zones = TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones");
+            zones.SetItemChecked(0, true);
+            zones.SetItemChecked(1, true);
+            Assert.Empty(TestHost.Answering(DialogResult.OK, wizard.Next));
 
-            PilotPointPlugin centroids = host.PilotPointSets().Last();
-            Assert.Equal("Hydraulic conductivity in x_Aquifer_Triangulation", centroids.Caption);
-            // The zone's 4 corners and its 9 points make 2 * 13 - 4 - 2 = 20 triangles.
-            Assert.Equal(20, centroids.Count);
+            PilotPointPlugin centroids = host.PilotPointSets().Single(p => p.Caption == "Hydraulic conductivity in x_Aquifer_Triangulation");
+            // The zone's 4 corners and the 12 points of the two sets make 2 * 16 - 4 - 2 = 26 triangles.
+            Assert.Equal(26, centroids.Count);
             IPoint first = centroids.GetPoint(0);
             Assert.True(host.Sample.Aquifer.IsInside(first.X, first.Y, first.Z));
             Assert.Equal((100 + 0.01 * first.X) / 2, first.Z, 6);
+            // The lens, defined by its extents, takes its boundary from its structural zone.
+            PilotPointPlugin lens = host.PilotPointSets().Single(p => p.Caption == "Hydraulic conductivity in x_Lens_Triangulation");
+            Assert.NotEqual(0, lens.Count);
+            Assert.All(Enumerable.Range(0, lens.Count).Select(lens.GetPoint), p => Assert.True(host.Sample.Lens.IsInside(p.X, p.Y, p.Z)));
         }
 
         [Fact]

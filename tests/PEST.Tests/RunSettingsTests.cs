@@ -25,11 +25,14 @@ namespace PEST.Tests
             kx.Transformation = "Tied";
             kx.IsTiedTo = ss;
             FormWizard wizard = host.PestRunSettings();
+            wizard.Next();
+            wizard.Back();
 
             CheckedListBox parameters = TestHost.Find<CheckedListBox>(wizard, "chkListBoxParameters");
             parameters.SelectedIndex = 0;
             parameters.SetItemChecked(0, true);
             UltraTree groups = TestHost.Find<UltraTree>(wizard, "ultraTreeObservationGroup");
+            Assert.Equal(3, groups.Nodes.Count);
             ((UltraTreeNode)groups.Nodes[0].Nodes[0]).CheckedState = CheckState.Checked;
             TestHost.Find<DataGridView>(wizard, "grdPestObservationGroup").Rows[0].Cells["Weight"].Value = 2.0;
             wizard.Next();

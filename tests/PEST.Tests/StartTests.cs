@@ -69,9 +69,13 @@ namespace PEST.Tests
             SortedList request = host.Api.Requests.Last();
             Assert.Equal((int)CommandID.CmdDeleteModelRun, request["action"]);
             Assert.Equal(((IIdentifiable)host.PestModel).Id, request["modelRunId"]);
+            IModel[] run = { (IModel)host.PestModel, host.PestModel.PestParameters, host.PestModel.PestZones, host.PestModel.PilotPoints, host.PestModel.Observations };
+            Assert.All(run, m => Assert.Null(host.Plugins.GetObjectById(((IIdentifiable)m).Id)));
+            Assert.Empty(host.Plugins.GetPlugins(PluginType.OBSERVATION_DATA));
+            Assert.Null(host.Sample.ConceptualModel.GetObjectById(((IIdentifiable)host.PestModel).Id));
         }
 
-        private static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+        internal static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
         {
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
         }

@@ -26,6 +26,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
         /// runs.
         /// </summary>
         private IModel m_collection;
+        private bool m_initialized;
 
         private System.ComponentModel.IContainer components;
         private UltraTree ultraTreeObservationGroup;
@@ -69,12 +70,18 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
         }
 
         /// <summary>
-        /// The designer layout is built here rather than in the constructor. Header texts are set
-        /// after it so the localized strings replace the designer defaults.
+        /// The designer layout is built here rather than in the constructor, the first time only;
+        /// later calls fill the tree anew. Header texts are set after it so the localized strings
+        /// replace the designer defaults.
         /// </summary>
         public override void Initialize()
         {
-            InitializeComponent();
+            if (!m_initialized)
+            {
+                InitializeComponent();
+            }
+            m_initialized = true;
+            ultraTreeObservationGroup.Nodes.Clear();
 
             // AutoGenerateColumns is off, so only the designer columns appear. They bind through
             // DataPropertyName, and the hidden ones stay invisible.

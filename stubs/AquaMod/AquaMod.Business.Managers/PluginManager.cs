@@ -173,27 +173,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Managers
         public List<Guid> GetChildren(object item)
         {
             Guid itemId = ((IIdentifiable)item).Id;
-            List<Guid> children = new List<Guid>();
-            IPlugin plugin = item as IPlugin;
-            IModel model = plugin != null && plugin.Model != null ? plugin.Model : item as IModel;
-            if (model != null && model != this)
-            {
-                try
-                {
-                    for (int i = 0; i < model.Count; i++)
-                    {
-                        IIdentifiable child = model.GetObjectByIndex(i) as IIdentifiable;
-                        if (child != null && child != item)
-                        {
-                            children.Add(child.Id);
-                        }
-                    }
-                }
-                catch (Exception)
-                {
-                    // A model that cannot list its items now has no children.
-                }
-            }
+            List<Guid> children = ModelItems(item);
             IPluginContainer container = item as IPluginContainer;
             if (container != null)
             {
@@ -205,6 +185,51 @@ namespace Velroren.Welnenex.AquaMod.Business.Managers
             children.RemoveAll(id => m_parents.ContainsKey(id) && m_parents[id] != itemId);
             children.AddRange(m_parents.Where(p => p.Value == itemId && !children.Contains(p.Key)).Select(p => p.Key));
             return children;
+        }
+
+        /// <summary>
+        /// The ids of the objects whose models hold the object of the id.
+        /// </summary>
+        public List<Guid> GetHolders(Guid id)
+        {
+            return m_objects.Where(o => ModelItems(o).Contains(id)).Select(o => ((IIdentifiable)o).Id).ToList();
+        }
+
+        /// <summary>
+        /// The object's plug-in model, else the object itself when it is a model.
+        /// </summary>
+        public static IModel ModelOf(object item)
+        {
+            IPlugin plugin = item as IPlugin;
+            return plugin != null && plugin.Model != null ? plugin.Model : item as IModel;
+        }
+
+        /// <summary>
+        /// The ids of the items of the object's model.
+        /// </summary>
+        private List<Guid> ModelItems(object item)
+        {
+            List<Guid> items = new List<Guid>();
+            IModel model = ModelOf(item);
+            if (model != null && model != this)
+            {
+                try
+                {
+                    for (int i = 0; i < model.Count; i++)
+                    {
+                        IIdentifiable child = model.GetObjectByIndex(i) as IIdentifiable;
+                        if (child != null && child != item)
+                        {
+                            items.Add(child.Id);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // A model that cannot list its items now has none.
+                }
+            }
+            return items;
         }
     }
 

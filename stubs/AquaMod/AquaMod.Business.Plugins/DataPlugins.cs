@@ -39,14 +39,23 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins
     }
 
     /// <summary>
-    /// A set of wells; each well has one screen and observation points.
+    /// A set of wells; each well has one screen and observation points. As a point set, it holds
+    /// the wells' screen mid-points.
     /// </summary>
     [Serializable]
-    public class WellsDataPlugin : HostPlugin, IWells
+    public class WellsDataPlugin : HostPlugin, IWells, IPoints
     {
         public WellsDataPlugin(string caption)
             : base(PluginType.Wells, caption)
         {
+        }
+
+        public IPoint GetPoint(int index)
+        {
+            IPoints screen = ((Well)GetObjectByIndex(index)).Screen.Parts[0];
+            IPoint top = screen.GetPoint(0);
+            IPoint bottom = screen.GetPoint(screen.Count - 1);
+            return new PointData((top.X + bottom.X) / 2, (top.Y + bottom.Y) / 2, (top.Z + bottom.Z) / 2);
         }
 
         public List<IPolyline> Screens
