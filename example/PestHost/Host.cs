@@ -32,7 +32,7 @@ namespace PestHost
 
         private Host(string dataFolder)
         {
-            Project = new Project(dataFolder, new CoordinateSystem(new Coordinate(32632, "WGS 84 / UTM zone 32N")),
+            Project = new Project(dataFolder, new CoordinateSystem(new Coordinate(32632)),
                 new UnitSettings(new UnitCategory("Length", new Unit("m")), new UnitCategory("Time", new Unit("d"))));
             Plugins = new PluginManager();
             CMs = new CMManager();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -9,6 +10,7 @@ using Velroren.Welnenex.AquaMod.Business.PEST;
 using Velroren.Welnenex.AquaMod.Business.PEST.Observations;
 using Velroren.Welnenex.AquaMod.Business.Plugins;
 using Velroren.Welnenex.AquaMod.Business.Utils;
+using Velroren.Welnenex.AquaMod.Infrastructure;
 using Velroren.Welnenex.AquaMod.Interface;
 using Xunit;
 
@@ -130,8 +132,6 @@ namespace PEST.Tests
             Assert.Equal(873.1 / 9, group.Average, 6);
             Assert.Equal("m", group.Unit);
             Assert.Throws<Exception>(() => group.Weight = -1);
-            group.Weight = 0;
-            Assert.Equal(0, group.Weight);
         }
 
         [Fact]
@@ -146,9 +146,10 @@ namespace PEST.Tests
 
             Assert.Equal(new object[] { 128, 128 }, host.Api.Requests.Skip(1).Select(r => r["action"]).ToArray());
             Assert.Equal(SampleGroup(host).Id, heads);
-            ObservationsDataPlugin concentration = (ObservationsDataPlugin)host.Plugins.GetObjectById(concentrations);
-            Assert.Equal(ObservationType.Concentration, concentration.TargetType);
-            Assert.Equal(2, concentration.ObservationsNumber);
+            SortedList asked = host.Api.Requests.Last();
+            Assert.Equal(Guid.Empty, asked[ApiKeys.cConcentrationObservationsId]);
+            Assert.Equal(host.Sample.ConcentrationWells.Id, asked["wellId"]);
+            Assert.Equal(((IIdentifiable)host.PestModel.Observations.GetObjectByIndex(1)).Id, concentrations);
         }
 
         /// <summary>

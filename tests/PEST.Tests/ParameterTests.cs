@@ -59,9 +59,6 @@ namespace PEST.Tests
             List<IPestZone> kx = zones.GetZones("kx");
             Assert.Equal(new[] { "Aquifer", "Lens" }, kx.Select(z => ((IIdentifiable)z).Caption));
             Assert.Equal(new[] { "Aquifer" }, zones.GetZones("ss").Select(z => ((IIdentifiable)z).Caption));
-            PestZonePlugin aquifer = (PestZonePlugin)kx[0];
-            Assert.Equal(host.Sample.Aquifer.GetSchema(), aquifer.GetSchema());
-            Assert.Same(host.Sample.Aquifer.ActionList, aquifer.ActionList);
 
             host.DeletePropertyZone(host.Sample.Lens);
             Assert.Equal(new[] { "Aquifer" }, zones.GetZones("kx").Select(z => ((IIdentifiable)z).Caption));

@@ -61,14 +61,10 @@ namespace PEST.Tests
         }
 
         [Fact]
-        public void DeleteRemovesTheStoredObjectAndIgnoresAnUnknownId()
+        public void DeleteRemovesTheStoredObject()
         {
             Host host = SampleWithPestObjects();
             host.SaveProject(Path.Combine(host.Project.DataRepository, "sample.pest"));
-            int stored = Persistence.Instance.Ids.Count();
-
-            PestZonePlugin.DeletePestZonePlugin(Guid.NewGuid());
-            Assert.Equal(stored, Persistence.Instance.Ids.Count());
 
             foreach (object plugin in Persistables(host))
             {

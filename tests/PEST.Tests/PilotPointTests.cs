@@ -54,12 +54,13 @@ namespace PEST.Tests
         }
 
         [Fact]
-        public void GapInfillingSavesASetPerZoneForTheParameterAndRefusesABadDistance()
+        public void GapInfillingSavesASetPerZoneWithGapsForTheParameterAndRefusesABadDistance()
         {
             Host host = TestHost.Start();
             PestParameterPlugin kx = ParameterOfSet(host, "kx");
 
             Assert.Equal(new[] { "The maximum distance must be a positive number." }, GapInfilling(host, kx, "-5"));
+            Assert.Empty(GapInfilling(host, kx, "2000"));
             Assert.Single(host.PilotPointSets());
 
             Assert.Empty(GapInfilling(host, kx, "500"));
@@ -71,16 +72,6 @@ namespace PEST.Tests
             // get none, the others a point a quarter tile in.
             Assert.Equal(new[] { "125 375", "375 125", "375 375", "375 625", "375 875", "625 375", "875 375" },
                 Enumerable.Range(0, infilled.Count).Select(i => infilled.GetPoint(i).X + " " + infilled.GetPoint(i).Y).OrderBy(s => s));
-        }
-
-        [Fact]
-        public void AZoneWithoutGapsGivesNoSet()
-        {
-            Host host = TestHost.Start();
-            PestParameterPlugin kx = ParameterOfSet(host, "kx");
-
-            Assert.Empty(GapInfilling(host, kx, "2000"));
-            Assert.Single(host.PilotPointSets());
         }
 
         [Fact]

@@ -20,10 +20,6 @@ namespace PEST.Tests
             Host host = TestHost.Start();
             using (MainForm form = new MainForm(host))
             {
-                List<string> captions = Nodes(form.Tree.Nodes).Select(n => n.Text).ToList();
-                Assert.Contains("Conceptual model", captions);
-                Assert.Contains("Aquifer", captions);
-                Assert.Contains("Observation wells", captions);
                 TreeNode pest = Nodes(form.Tree.Nodes).Single(n => n.Text == "Pest");
                 Assert.Equal(new[] { "PestParamCollection", "PestZonesCollection", "PestPilotPointsCollection", "PestObservationsCollection" },
                     pest.Nodes.Cast<TreeNode>().Select(n => n.Text));

@@ -27,12 +27,10 @@ namespace Velroren.Welnenex.AquaMod.Backbone
     [Serializable]
     public class ActionList : IActionList
     {
-        private readonly string m_name;
         private readonly List<PluginAction> m_actions = new List<PluginAction>();
 
         public ActionList(string name, Assembly assembly)
         {
-            m_name = name;
         }
 
         public int Count

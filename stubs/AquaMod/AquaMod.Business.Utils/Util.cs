@@ -90,13 +90,11 @@ namespace Velroren.Welnenex.AquaMod.Business.Utils
 
     public class Coordinate
     {
-        public Coordinate(int id, string name)
+        public Coordinate(int id)
         {
             Id = id;
-            Name = name;
         }
 
         public int Id { get; private set; }
-        public string Name { get; private set; }
     }
 }

@@ -1,6 +1,5 @@
-// Stand-in for the host application: the input side of the Triangle mesher: writes a domain, its
-// holes, breaklines and points as a Triangle .poly file (nodes numbered from 1).
-using System;
+// Stand-in for the host application: the input side of the Triangle mesher: writes a domain and
+// points as a Triangle .poly file (nodes numbered from 1).
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -11,8 +10,8 @@ namespace Velroren.Welnenex.AquaMod.GeoCalc.Triangulation
     public class TrianglulatorDelaunay
     {
         /// <summary>
-        /// Nodes: the domain's vertices, the breaklines' vertices, then the points. Segments: the
-        /// domain's closed boundary and each breakline. Holes: one inner point of each hole.
+        /// Nodes: the domain's vertices, then the points. Segments: the domain's closed boundary.
+        /// The module passes no holes and no breaklines.
         /// </summary>
         public void CreatePolyFile(string fileName, List<PointD> domain, IList<PointD[]> holes, IList<PointD[]> breaklines,
             List<PointD> points, double deletionThreshold, double maxAreaConstraint, int numTriangles, double minAngle, int regionAttribute)
@@ -22,17 +21,6 @@ namespace Velroren.Welnenex.AquaMod.GeoCalc.Triangulation
             for (int i = 0; i < domain.Count; i++)
             {
                 segments.Add(new[] { i + 1, (i + 1) % domain.Count + 1 });
-            }
-            foreach (PointD[] breakline in breaklines)
-            {
-                for (int i = 0; i < breakline.Length; i++)
-                {
-                    nodes.Add(breakline[i]);
-                    if (i > 0)
-                    {
-                        segments.Add(new[] { nodes.Count - 1, nodes.Count });
-                    }
-                }
             }
             nodes.AddRange(points);
 
@@ -48,25 +36,8 @@ namespace Velroren.Welnenex.AquaMod.GeoCalc.Triangulation
                 {
                     writer.WriteLine("{0} {1} {2}", i + 1, segments[i][0], segments[i][1]);
                 }
-                writer.WriteLine(holes.Count);
-                for (int i = 0; i < holes.Count; i++)
-                {
-                    PointD inner = Centroid(holes[i]);
-                    writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", i + 1, inner.X, inner.Y));
-                }
+                writer.WriteLine(0);
             }
-        }
-
-        private static PointD Centroid(PointD[] ring)
-        {
-            double x = 0;
-            double y = 0;
-            foreach (PointD point in ring)
-            {
-                x += point.X;
-                y += point.Y;
-            }
-            return new PointD(x / ring.Length, y / ring.Length);
         }
     }
 }

@@ -12,8 +12,8 @@ namespace Velroren.Welnenex.AquaMod.GeoCalc
         }
 
         /// <summary>
-        /// Even-odd test over all parts of the polygon, after a test against its extent; a point
-        /// inside one of the holes is outside.
+        /// Even-odd test over all parts of the polygon, after a test against its extent. The module
+        /// passes no holes.
         /// </summary>
         public static bool PointInsidePolygon2D(double x, double y, IPolygon polygon, IMinMax extent, List<IPolygon> holes = null)
         {
@@ -31,16 +31,6 @@ namespace Velroren.Welnenex.AquaMod.GeoCalc
                     if ((a.Y > y) != (b.Y > y) && x < (b.X - a.X) * (y - a.Y) / (b.Y - a.Y) + a.X)
                     {
                         inside = !inside;
-                    }
-                }
-            }
-            if (inside && holes != null)
-            {
-                foreach (IPolygon hole in holes)
-                {
-                    if (PointInsidePolygon2D(x, y, hole, null))
-                    {
-                        return false;
                     }
                 }
             }

@@ -53,11 +53,6 @@ namespace Velroren.Welnenex.AquaMod.Workflow
             set { m_workflowManager = value; }
         }
 
-        public LightWeightSettings Settings
-        {
-            get { return m_settings; }
-        }
-
         /// <summary>
         /// Index of the state shown, -1 before the first one is entered and after the wizard closed.
         /// </summary>
