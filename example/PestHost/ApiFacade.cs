@@ -116,13 +116,13 @@ namespace PestHost
                 {
                     continue;
                 }
-                IPoints screen = well.Screen.Parts[0];
+                IPoint middle = wells.GetPoint(i);
                 ObservationPoint point = new ObservationPoint();
                 point.Id = well.Id;
                 point.Caption = well.Caption;
-                point.X = (screen.GetPoint(0).X + screen.GetPoint(1).X) / 2;
-                point.Y = (screen.GetPoint(0).Y + screen.GetPoint(1).Y) / 2;
-                point.Z = (screen.GetPoint(0).Z + screen.GetPoint(1).Z) / 2;
+                point.X = middle.X;
+                point.Y = middle.Y;
+                point.Z = middle.Z;
                 foreach (IPoint observed in well.ObservationPoints)
                 {
                     DataRow row = observed.Attributes();
