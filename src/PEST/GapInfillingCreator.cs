@@ -56,10 +56,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 			// a point at 25, 25 from each cell origin.
 			m_halfCellLength = maxDistance / 4.0;
 			// This is the expected number of grid cells, used only as the denominator for
-			// progress. Example: a 1000 by 500 extent with 50-unit cells gives 200. It can round
-			// to zero for a tiny zone; the percentage then becomes a division by zero in double,
-			// which ProgressMover clamps or casts.
-			m_maxNum = Convert.ToInt32(((m_maxX - m_minX) * (m_maxY - m_minY)) / (m_gridCellLength * m_gridCellLength));
+			// progress. Example: a 1000 by 500 extent with 50-unit cells gives 200. It is kept at
+			// one or more, since a tiny zone rounds to zero and the percentage would divide by it.
+			m_maxNum = Math.Max(1, Convert.ToInt32(((m_maxX - m_minX) * (m_maxY - m_minY)) / (m_gridCellLength * m_gridCellLength)));
 
 			// Only points within the zone's bounding box are kept, so the per-cell search in
 			// Create does not scan points that can never fall in any cell.
@@ -116,8 +115,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                     foreach (Guid id in plugin.StructZones)
                     {
                         // The whole grid is walked again for every structural zone, so a cell
-                        // covered by two structural zones is checked against both boundaries and
-                        // may receive a point from each.
+                        // covered by two structural zones is checked against both boundaries; the
+                        // points added for earlier zones count as existing ones, so it receives
+                        // one point only.
                         boundary = ((StructuralZonePlugin)(Container.GetService<IPluginManager>().GetObjectById(id))).Boundary;
                         if (boundary == null)
                         {
@@ -193,10 +193,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                                     {
                                                         // upper and lower values;
                                                         double z_bottom = (double)plugin.LowerExtent;
-                                                        // Unlike the other combinations, two constant
-                                                        // extents are only matched when the upper value is
-                                                        // the larger one.
-                                                        if (pt.Z <= z_top && pt.Z >= z_bottom)
+                                                        if ((pt.Z <= z_top && pt.Z >= z_bottom)
+                                                            || (pt.Z >= z_top && pt.Z <= z_bottom))
                                                         {
                                                             isExisted = true;
                                                             break;
@@ -276,6 +274,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                             point.Id = Guid.NewGuid();
                                             point.Caption = "point(" + newPointX.ToString() + ", " + newPointY.ToString() + ")";
                                             listData.Add(point);
+                                            ((PointListData)m_pilotPoints).Add(point);
                                         }
                                     }
                                 }
@@ -367,7 +366,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                                     {
                                                         // upper and lower values;
                                                         double z_bottom = (double)plugin.LowerExtent;
-                                                        if (pt.Z <= z_top && pt.Z >= z_bottom)
+                                                        if ((pt.Z <= z_top && pt.Z >= z_bottom)
+                                                            || (pt.Z >= z_top && pt.Z <= z_bottom))
                                                         {
                                                             isExisted = true;
                                                             break;

@@ -56,13 +56,13 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                     IPestParameter pestParams = Container.GetService<IPluginManager>().GetObjectById((Guid)settings[PpGenerationWizardSettingsStrings.PestParam]) as IPestParameter;
 
                     IModel ppModel = null;
-                    IPlugin plugin = Container.GetService<IBusinessFacade>().GetSelectedCMObject() as IPlugin;
+                    IPlugin plugin = Container.GetService<IPluginManager>().GetObjectById(pestParams.ParentCM) as IPlugin;
                     IPestOptimizationModel optModel = null;
                     if (plugin != null)
                     {
                         IModel parentModel = plugin.Model;
-                        // The first optimization model found among the selected plugin's children
-                        // receives the new pilot points.
+                        // The first optimization model found among the children of the parameter's
+                        // CM receives the new pilot points.
                         for (int i = 0; i < parentModel.Count; i++)
                         {
                             object objectByIndex = parentModel.GetObjectByIndex(i);

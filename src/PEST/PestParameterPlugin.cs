@@ -226,10 +226,13 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             {
                 if (m_pestParametersPilotPoints == null)
                 {
+                    // PilotPoints() clears the cache when generated points exist, so it is read
+                    // before the new list is set.
+                    List<IPilotPoint> pilotPoints = PilotPoints();
                     m_pestParametersPilotPoints = new List<ParametersPilotPoint>();
                     // Every item in the list is cast to PilotPointPlugin. An IPilotPoint of any
                     // other type throws here.
-                    foreach (PilotPointPlugin ppp in PilotPoints())
+                    foreach (PilotPointPlugin ppp in pilotPoints)
                     {
                         m_pestParametersPilotPoints.Add(new ParametersPilotPoint(ppp));
                     }
@@ -599,9 +602,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                     {
                         double x = (structural.BottomSurface.GetMinX() + structural.BottomSurface.GetMaxX()) / 2;
                         double y = (structural.BottomSurface.GetMinY() + structural.BottomSurface.GetMaxY()) / 2;
-                        // Higher wins here as well, so the bottom surface chosen is the highest
-                        // bottom surface.
-                        if (structural.BottomSurface.GetValue(x, y) > bottomSurface.GetValue(x, y))
+                        // Lower wins here, so the bottom surface chosen is the lowest bottom
+                        // surface.
+                        if (structural.BottomSurface.GetValue(x, y) < bottomSurface.GetValue(x, y))
                         {
                             bottomSurface = structural.BottomSurface;
                         }
@@ -723,15 +726,19 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 this.SerializationMode = SerializationMode.MainModel;
 
                 base.Save();
-
-                /// Restore mode
-                this.SerializationMode = SerializationMode.Reference;
             }
             catch (SerializationException)
             {
+                return false;
             }
             catch (ValidationException)
             {
+                return false;
+            }
+            finally
+            {
+                /// Restore mode
+                this.SerializationMode = SerializationMode.Reference;
             }
             return true;
         }
@@ -802,9 +809,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                             if (polygon != null)
                             {
                                 // Every structural zone of the property zone walks the same
-                                // bounding-box grid against its own boundary. Tiles that lie
-                                // inside more than one boundary can each get a point from every
-                                // such boundary.
+                                // bounding-box grid against its own boundary. The points added
+                                // for earlier boundaries count as existing ones, so a tile inside
+                                // more than one boundary gets one point only.
                                 for (double x = minX; x < maxX; x += tileHalf)
                                 {
                                     for (double y = minY; y < maxY; y += tileHalf)
@@ -870,12 +877,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                                                 else if (propertyZonePlugin.LowerExtent is double)
                                                                 {
                                                                     double zMin = (double)propertyZonePlugin.LowerExtent;
-                                                                    // When both extents are plain numbers, only upper >=
-                                                                    // Z >= lower is accepted. A zone whose numeric upper
-                                                                    // value is below its lower value never counts an
-                                                                    // existing point as inside, so its tiles always get
-                                                                    // a new point.
-                                                                    if (point.Z <= zMax && point.Z >= zMin)
+                                                                    if ((point.Z <= zMax && point.Z >= zMin)
+                                                                        || (point.Z >= zMax && point.Z <= zMin))
                                                                     {
                                                                         has_ppp_inside = true;
                                                                         break;
@@ -948,6 +951,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                                     newPoint.Id = Guid.NewGuid();
                                                     newPoint.Caption = "point(" + centerX.ToString() + ", " + centerY.ToString() + ")";
                                                     pnts.Add(newPoint);
+                                                    pppsInsideBox.Add(newPoint);
                                                 }
                                             }
                                         }

@@ -78,14 +78,14 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             try
             {
                 WH.Common.Logger.LogVerbose("Start Pest workflow");
-                // If this throws, the exception is only logged, m_instanceWrapper is left as it
-                // was, and the next line then fails with a null reference on a first call.
+                // If this throws, the exception is logged and passed on to the caller.
                 m_instanceWrapper = m_workflowManager.StartWorkflow(typeof(WorkflowWizard), configurerParams);
 
             }
             catch (Exception e)
             {
                 WH.Common.Logger.LogException(e, "Error exception executing pest workflow");
+                throw;
             }
             m_workflowId = m_instanceWrapper.WorkflowInstance.InstanceId;
         }

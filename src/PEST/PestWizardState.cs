@@ -26,8 +26,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         }
 
         /// <summary>
-        /// Returns true for a PestDataControl or PestReviewControl and false for any other control,
-        /// including a null one.
+        /// Returns true for a PestReviewControl, and for a PestDataControl with a parameter marked
+        /// for PEST and a PEST observation group; false otherwise, also for a null control.
         /// </summary>
         public override bool ValidateData(LightWeightSettings settings)
         {
@@ -38,20 +38,28 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 IModel parameters = pestDataControl.PestParameters;
                 IModel pestObservations = pestDataControl.Observations;
 
-                // These loops stop at the first flagged entry but change nothing, so the result is
-                // true whatever they find; a non-matching element type still throws on the cast.
+                // These loops stop at the first flagged entry; a non-matching element type throws
+                // on the cast.
+                bool parameterForPest = false;
                 for (int i = 0; i < parameters.Count; i++)
                 {
                     if (((PestParameterPlugin)parameters.GetObjectByIndex(i)).IsForPEST)
+                    {
+                        parameterForPest = true;
                         break;
+                    }
                 }
 
+                bool pestGroup = false;
                 for (int i = 0; i < pestObservations.Count; i++)
                 {
                     if (((ObservationsDataPlugin)pestObservations.GetObjectByIndex(i)).IsPESTGroup)
+                    {
+                        pestGroup = true;
                         break;
+                    }
                 }
-                return true;
+                return parameterForPest && pestGroup;
             }
             else if (control is PestReviewControl)
             {

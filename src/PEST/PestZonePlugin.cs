@@ -373,7 +373,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         /// IPersistable Interface Implementation.
         /// </summary>
         /// <param name="path">Defunct parameter.</param>
-        /// <returns>always true</returns>
+        /// <returns>false when the rules are broken or serialization fails</returns>
         public bool Save(string path)
         {
             // this is necessary to enforce the outcome of the Check Rules command
@@ -386,25 +386,27 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 ValidationRules.CheckRules();
 
                 // The mode tells persistence to write both plugin and domain objects; it is reset
-                // afterwards only on success, so after an exception it stays
-                // PlugInAndDomainObjects.
+                // afterwards, also after an exception.
                 SerializationMode = SerializationMode.PlugInAndDomainObjects;
 
                 base.Save();
-                SerializationMode = AquaMod.Interface.SerializationMode.Undefined;
             }
             catch (SerializationException)
             {
                 // IN THE EVENT OF AN ERROR THEN THIS OBJECT +                 
                 // ALL CHILD OBJECTS REMAINS DIRTY
+                return false;
             }
             catch (Csla.Validation.ValidationException)
             {
                 // this object remains dirty
+                return false;
+            }
+            finally
+            {
+                SerializationMode = AquaMod.Interface.SerializationMode.Undefined;
             }
     
-            // Returns true even when validation or serialization failed, so callers cannot tell
-            // from the result whether anything was saved.
             return true;
         }
 

@@ -583,17 +583,22 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 			try
 			{
 				ValidationRules.CheckRules();
-				// Saving uses Path mode and then switches to File. If an exception is caught, the
-				// mode remains Path. The method returns true whatever the outcome.
+				// Saving uses Path mode and then switches to File, also when an exception is caught.
+				// A failed validation or serialization returns false.
 				this.SerializationMode = SerializationMode.Path;
 				base.Save();
-				this.SerializationMode = SerializationMode.File;
 			}
 			catch (SerializationException)
 			{
+				return false;
 			}
 			catch (Csla.Validation.ValidationException)
 			{
+				return false;
+			}
+			finally
+			{
+				this.SerializationMode = SerializationMode.File;
 			}
 			return true;
 		}
@@ -1006,8 +1011,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 				}
 
 				// 2. Update the picked point data as well
-				string parameterTemplateRow = string.Format("{0} {1} {2} {3}", parameter.ParNme, product.x, product.y, zone); 
-				string parameterValueStr = parameter.ParVal.ToString();
+				string parameterTemplateRow = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} {3}", parameter.ParNme, product.x, product.y, zone); 
+				string parameterValueStr = parameter.ParVal.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				int parameterTemplateLength = 13;
 				// The template field spans 13 characters between the two '#' markers. For example,
 				// "kx1" (3 characters) gives "#kx1" followed by 10 spaces and then "#", 15
@@ -1151,9 +1156,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 
 			public Criteria(object id)
 			{
-				// The id must be a boxed Guid; any other type, including a Guid string, throws
-				// InvalidCastException.
-				m_id = (Guid)id;
+				// The id is a Guid or its string form.
+				m_id = new Guid(id.ToString());
 			}
 		}
 

@@ -69,17 +69,21 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         m_isMidPoint = midPoint;
         m_isCentroidPoint = centroidPoint;
         DefinitionMethod dm = m_propertyZone.Method;         
-        // The boundary is taken from the first structural zone. With no structural zones it stays
-        // null and ProcessRawData fails.
+        // The boundary is taken from the first structural zone. With no structural zones it is the
+        // zone's own drawn polygon.
         switch (dm)
         {
           case DefinitionMethod.ElevationSurfaces:
           case DefinitionMethod.ZoneExtents:
             IList<Guid> zones = ((PropertyZonePlugin)m_propertyZone).StructZones;
-            if (zones.Count > 0)
+            if (zones != null && zones.Count > 0)
             {
               StructuralZonePlugin zone0 = (StructuralZonePlugin)m_plgManager.GetObjectById(zones[0]);
               m_sourceBoundary = zone0.Boundary;              
+            }
+            else
+            {
+              m_sourceBoundary = (IPolygon)((PropertyZonePlugin)m_propertyZone).Polygon;
             }
             break;
         }
@@ -227,15 +231,17 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
       proc.StartInfo.Arguments = "pc \"" + m_path + m_fileName + ".poly\"";
       System.Windows.Forms.Application.DoEvents();
       proc.StartInfo.UseShellExecute = false;
-      // Standard output is redirected but never read; a tool that writes more than the pipe buffer
-      // could block before WaitForExit returns.
+      // Standard output is redirected and read to its end, so a tool that writes more than the
+      // pipe buffer does not block before it exits.
       proc.StartInfo.RedirectStandardOutput = true;
       proc.StartInfo.CreateNoWindow = true;
       proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
       proc.Start();
       Logger.LogVerbose("PilotPointTriangulator tr.exe started");
+      proc.StandardOutput.ReadToEnd();
       // Blocks the calling thread until the tool finishes; there is no timeout.
       proc.WaitForExit();
+      proc.Dispose();
       Logger.LogVerbose("PilotPointTriangulator tr.exe exited");
       // The tool's exit code is not checked; success is judged only by whether the output file
       // exists.
@@ -296,8 +302,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             // idxMin is tracked but never used; node lookups below always assume numbering starts
             // at 1.
             idxMin = Math.Min(idxMin, number);
-            double x = Convert.ToDouble(line[1]);
-            double y = Convert.ToDouble(line[2]);
+            double x = Convert.ToDouble(line[1], System.Globalization.CultureInfo.InvariantCulture);
+            double y = Convert.ToDouble(line[2], System.Globalization.CultureInfo.InvariantCulture);
             m_nodesX[i] = x;
             m_nodesY[i] = y;
             // Each triangle vertex gets the mid-depth z, so the triangles lie halfway through the
@@ -331,8 +337,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         }
         m_polyTriangles.Data.AddPolygon(polygonRaw);
         ProgressFeedback(++m_pos, m_length, String.Empty);
-        // Shared edges are visited once per adjacent triangle, so the same midpoint can be added
-        // twice; nothing removes duplicates.
+        // Shared edges are visited once per adjacent triangle; a midpoint already added is skipped.
+        HashSet<Tuple<double, double>> midPoints = new HashSet<Tuple<double, double>>();
         for (int i = 0; i < m_polyTriangles.PartCount; i++)
         {
           IPoints part = m_polyTriangles.Parts[i];
@@ -350,18 +356,27 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             // point, not averaged from the vertices.
             x = (point1.X + point2.X) / 2.0;
             y = (point1.Y + point2.Y) / 2.0;
-            z = GetZValue(x, y);
-            points.AddNewPoint(new PointData(x, y, z));
+            if (midPoints.Add(Tuple.Create(x, y)))
+            {
+              z = GetZValue(x, y);
+              points.AddNewPoint(new PointData(x, y, z));
+            }
 
             x = (point2.X + point3.X) / 2.0;
             y = (point2.Y + point3.Y) / 2.0;
-            z = GetZValue(x, y);
-            points.AddNewPoint(new PointData(x, y, z));
+            if (midPoints.Add(Tuple.Create(x, y)))
+            {
+              z = GetZValue(x, y);
+              points.AddNewPoint(new PointData(x, y, z));
+            }
 
             x = (point3.X + point1.X) / 2.0;
             y = (point3.Y + point1.Y) / 2.0;
-            z = GetZValue(x, y);
-            points.AddNewPoint(new PointData(x, y, z));
+            if (midPoints.Add(Tuple.Create(x, y)))
+            {
+              z = GetZValue(x, y);
+              points.AddNewPoint(new PointData(x, y, z));
+            }
           }
           if (m_isCentroidPoint)
           {

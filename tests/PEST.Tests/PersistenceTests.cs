@@ -58,6 +58,12 @@ namespace PEST.Tests
             Assert.Same(cached, ObjectsCache.Instance().GetObjectById(zone.Id));
             Assert.Equal(zone.PropertyZoneId, copy.PropertyZoneId);
             Assert.Equal(stored, Persistence.Instance.Ids);
+
+            // A pilot point set no longer held by the plug-in manager is fetched by its id's text.
+            PilotPointPlugin set = host.PilotPointSets().Single();
+            set.Save(null);
+            host.Plugins.Delete(set.Id, true);
+            Assert.Equal(9, PilotPointPlugin.GetPilotPointPlugin(set.Id.ToString()).Count);
         }
 
         [Fact]

@@ -5,7 +5,10 @@ using System.Windows.Forms;
 using PestHost;
 using Velroren.Welnenex.AquaMod.Backbone;
 using Velroren.Welnenex.AquaMod.Business.PEST;
+using Velroren.Welnenex.AquaMod.Business.Plugins;
 using Velroren.Welnenex.AquaMod.Business.Plugins.PEST;
+using Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin;
+using Velroren.Welnenex.AquaMod.Business.Utils;
 using Velroren.Welnenex.AquaMod.Interface;
 using Velroren.Welnenex.AquaMod.Workflow;
 using Xunit;
@@ -72,6 +75,22 @@ namespace PEST.Tests
             // get none, the others a point a quarter tile in.
             Assert.Equal(new[] { "125 375", "375 125", "375 375", "375 625", "375 875", "625 375", "875 375" },
                 Enumerable.Range(0, infilled.Count).Select(i => infilled.GetPoint(i).X + " " + infilled.GetPoint(i).Y).OrderBy(s => s));
+
+            // With a second layer under the aquifer's footprint each gap gets one point, halfway
+            // between the upper layer's top and the lower layer's bottom.
+            host = TestHost.Start();
+            kx = ParameterOfSet(host, "kx");
+            StructuralZonePlugin layer = host.Sample.Layer;
+            StructuralZonePlugin below = new StructuralZonePlugin("Layer 2", layer.Boundary, layer.BottomSurface, new PlaneSurface(-100, 0, 0, (IMinMax)layer.Boundary));
+            host.Plugins.Add(below);
+            host.Sample.Aquifer.StructZones.Add(below.Id);
+            kx.GeneratePilotPoints_GapInfilling(new ProgressBarHelper(new ProgressBar()), kx.Zones().Take(1).ToList(), 500);
+            IPoints generated = kx.PilotPoints().Last();
+            Assert.Equal(7, generated.Count);
+            Assert.Equal(0.005 * generated.GetPoint(0).X, generated.GetPoint(0).Z, 6);
+            kx.CleanGeneratedPilotPoints();
+            Assert.Empty(GapInfilling(host, kx, "500"));
+            Assert.Equal(7, host.PilotPointSets().Last().Count);
         }
 
         [Fact]
@@ -110,6 +129,24 @@ namespace PEST.Tests
             PilotPointPlugin lens = host.PilotPointSets().Single(p => p.Caption == "Hydraulic conductivity in x_Lens_Triangulation");
             Assert.NotEqual(0, lens.Count);
             Assert.All(Enumerable.Range(0, lens.Count).Select(lens.GetPoint), p => Assert.True(host.Sample.Lens.IsInside(p.X, p.Y, p.Z)));
+
+            // A zone without structural zones is triangulated within its own polygon: the lens's
+            // 4 corners and the 3 points inside make 2 * 7 - 4 - 2 = 8 triangles.
+            PropertyZonePlugin drawn = new PropertyZonePlugin("Drawn", DefinitionMethod.ZoneExtents) { Polygon = host.Sample.LensZone.Boundary, UpperExtent = 80.0, LowerExtent = 20.0 };
+            Assert.Equal(8, new PilotPointTriangulationCreator(drawn, inLens, false, true).Create().Count);
+
+            // Mid-points only, with no conceptual model selected: each edge of the 26 triangles over
+            // the aquifer's 16 points gives one, 16 + 26 - 1 = 41.
+            host = TestHost.Start();
+            kx = ParameterOfSet(host, "kx");
+            ParameterTests.ParametersChanged(host.Sample.ConceptualModel.Id, ParameterTests.PilotPointSet(host, inLens, "kx"));
+            host.CMs.CurrentCM = null;
+            wizard = GenerationWizard(host, kx, "rdbTriangulation");
+            TestHost.Find<CheckBox>(wizard, "chckBoxMidPoint").Checked = true;
+            TestHost.Find<CheckBox>(wizard, "chckBoxCentroid").Checked = false;
+            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            Assert.Empty(TestHost.Answering(DialogResult.OK, wizard.Next));
+            Assert.Equal(41, host.PilotPointSets().Last().Count);
         }
 
         [Fact]

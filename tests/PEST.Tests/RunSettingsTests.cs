@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTree;
 using PestHost;
@@ -24,7 +26,16 @@ namespace PEST.Tests
             PestParameterPlugin ss = Parameter(host, "ss");
             kx.Transformation = "Tied";
             kx.IsTiedTo = ss;
+            kx.AddPoints(new PilotPointPlugin { Caption = "Generated" });
             FormWizard wizard = host.PestRunSettings();
+            // The page stays while no parameter and no observation group are marked for PEST.
+            wizard.Next();
+            Assert.Equal(0, wizard.CurrentIndex);
+            TestHost.Find<CheckedListBox>(wizard, "chkListBoxParameters").SelectedIndex = 0;
+            // A set generated for the parameter and not saved yet is listed with its saved one.
+            Assert.Equal(2, TestHost.Find<DataGridView>(wizard, "grdPilotPointPestEdit").Rows.Count);
+            TestHost.Find<CheckedListBox>(wizard, "chkListBoxParameters").SetItemChecked(0, true);
+            ((UltraTreeNode)TestHost.Find<UltraTree>(wizard, "ultraTreeObservationGroup").Nodes[0].Nodes[0]).CheckedState = CheckState.Checked;
             wizard.Next();
             wizard.Back();
 
@@ -92,10 +103,21 @@ namespace PEST.Tests
             context["GetPilotPointUsedFlag"] = (Func<Guid, string, int, int, bool>)((id, type, zone, index) => index != 0);
             context["GetHardPointOptionForPilotPoint"] = (Func<Guid, string, int, int, bool>)((id, type, zone, index) => index == 1);
 
-            set.UpdatePestModel(project, context);
+            // The files take decimal points whatever the culture.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                set.UpdatePestModel(project, context);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             Assert.Equal(8, project.C_Parameters.Parameters.Count);
             Assert.Equal(8, System.Text.Encoding.UTF8.GetString(coordinates.ToArray()).Trim().Split('\n').Length);
+            Assert.Equal("pg_1 150 500 1 0.5005", System.Text.Encoding.UTF8.GetString(coordinates.ToArray()).Split('\n')[0].Trim());
             Assert.Equal(new[] { "pg_1" }, ((Dictionary<string, double>)context["HardPointList"]).Keys);
         }
 

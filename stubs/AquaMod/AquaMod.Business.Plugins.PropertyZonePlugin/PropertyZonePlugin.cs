@@ -55,7 +55,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin
 
         /// <summary>
         /// Inside the boundary of one of its structural zones and between the zone's vertical limits
-        /// there.
+        /// there; a zone without structural zones, inside its own polygon and between its extents.
         /// </summary>
         public bool IsInside(double x, double y, double z)
         {
@@ -70,6 +70,12 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PropertyZonePlugin
                         return true;
                     }
                 }
+            }
+            if (m_structZones.Count == 0 && Polygon != null && Algorithms.PointInsidePolygon2D(x, y, Polygon, (IMinMax)Polygon))
+            {
+                double top = Limit(UpperExtent, x, y);
+                double bottom = Limit(LowerExtent, x, y);
+                return z >= Math.Min(top, bottom) && z <= Math.Max(top, bottom);
             }
             return false;
         }
