@@ -75,6 +75,31 @@ namespace PEST.Tests
         }
 
         [Fact]
+        public void GapInfillingSavesThePointsAfterARefusedPreviewOrAPreviewLeftWithBack()
+        {
+            // A refused preview after a good one.
+            Host host = TestHost.Start();
+            FormWizard wizard = GenerationWizard(host, ParameterOfSet(host, "kx"), "rdbGapInfilling");
+            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            Preview(wizard, "500");
+            Assert.Single(Preview(wizard, "-5"));
+            TestHost.Find<TextBox>(wizard, "textBoxInfillingDistance").Text = "500";
+            wizard.Next();
+            Assert.Equal(7, host.PilotPointSets().Last().Count);
+
+            // A preview left with Back, the step entered again.
+            host = TestHost.Start();
+            wizard = GenerationWizard(host, ParameterOfSet(host, "kx"), "rdbGapInfilling");
+            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            Preview(wizard, "500");
+            wizard.Back();
+            wizard.Next();
+            TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
+            wizard.Next();
+            Assert.Equal(7, host.PilotPointSets().Last().Count);
+        }
+
+        [Fact]
         public void TriangulationSavesTheCentroidsOfTheTrianglesOfTheZonesPilotPoints()
         {
             TestHost.RunInOwnProcess(typeof(PilotPointTests), nameof(Triangulation));
@@ -217,6 +242,15 @@ namespace PEST.Tests
             TestHost.Find<TextBox>(wizard, "textBoxInfillingDistance").Text = distance;
             TestHost.Find<CheckedListBox>(wizard, "checkedListBoxPropertyZones").SetItemChecked(0, true);
             return TestHost.Answering(DialogResult.OK, wizard.Next);
+        }
+
+        /// <summary>
+        /// Previews the gap infilling at the distance given; returns the messages shown.
+        /// </summary>
+        private static List<string> Preview(FormWizard wizard, string distance)
+        {
+            TestHost.Find<TextBox>(wizard, "textBoxInfillingDistance").Text = distance;
+            return TestHost.Answering(DialogResult.OK, TestHost.Find<Button>(wizard, "btnPreview").PerformClick);
         }
 
         private static FormWizard OpenWizard(Action open)

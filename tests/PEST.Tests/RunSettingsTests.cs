@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTree;
 using PestHost;
@@ -51,6 +52,32 @@ namespace PEST.Tests
             Assert.Same(ss, kx.IsTiedTo);
             Assert.False(kx.Regularization);
             Assert.Null(host.PestModel.TranslationPestState(3));
+            // A page that no wizard showed is disposed without its controls.
+            ((Control)((WizardState)host.PestModel.TranslationPestState(1)).Control).Dispose();
+            ((Control)((WizardState)host.PestModel.TranslationPestState(2)).Control).Dispose();
+        }
+
+        [Fact]
+        public void ALoneParameterCanBeTied()
+        {
+            Host host = TestHost.Start();
+            ParameterTests.ParametersChanged(host.Sample.ConceptualModel.Id, ParameterTests.PilotPointSet(host, "kx"));
+            PestParameterPlugin kx = Parameter(host, "kx");
+            kx.IsForPEST = true;
+            FormWizard wizard = host.PestRunSettings();
+            wizard.Next();
+            DataGridView review = TestHost.Find<DataGridView>(wizard, "pestParameterDataGrid");
+
+            // The user clicks the transformation cell and picks Tied.
+            review.CurrentCell = review.Rows[0].Cells["Transformation"];
+            typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(review, new object[] { new DataGridViewCellEventArgs(review.CurrentCell.ColumnIndex, 0) });
+            ((ComboBox)review.EditingControl).SelectedItem = "Tied";
+            review.EndEdit();
+            wizard.Next();
+
+            Assert.Equal("Tied", kx.Transformation);
+            Assert.Null(kx.IsTiedTo);
         }
 
         [Fact]

@@ -28,8 +28,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
 
 
             // The label starts 10 pixels right of the cell's centre, e.g. X=100, Width=60 gives
-            // X=140, so it clears the centred checkbox.
+            // X=140, so it clears the centred checkbox, and ends at the cell's right edge.
             labelCellBounds.X = cellBounds.X + cellBounds.Width/2 + 10;
+            labelCellBounds.Width = cellBounds.Right - labelCellBounds.X;
             
             labelCellBounds.Height = cellStyle.Font.Height;
             // Centres one line of text vertically; a cell shorter than the font gives a negative
@@ -66,14 +67,20 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
             }
             //Change text color
 
-            //Selected
-            if (Selected == true)
+            //Selected: read from the element state, as a shared cell cannot give its Selected
+            if ((elementState & DataGridViewElementStates.Selected) != 0)
             {
-                graphics.DrawString(sCellLabel, cellStyle.Font, new SolidBrush(cellStyle.SelectionForeColor), labelCellBounds);
+                using (SolidBrush brush = new SolidBrush(cellStyle.SelectionForeColor))
+                {
+                    graphics.DrawString(sCellLabel, cellStyle.Font, brush, labelCellBounds);
+                }
             }
             else
             {
-                graphics.DrawString(sCellLabel, cellStyle.Font, new SolidBrush(cellStyle.ForeColor), labelCellBounds);
+                using (SolidBrush brush = new SolidBrush(cellStyle.ForeColor))
+                {
+                    graphics.DrawString(sCellLabel, cellStyle.Font, brush, labelCellBounds);
+                }
             }
         }
     }

@@ -216,7 +216,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
             }
             foreach (ParametersPilotPoint parameterPilotPoint in pilotPoints)
             {
-                if (parameterPilotPoint.UsedInView)
+                // As in the grid's handler, a plugin listed twice is shown once.
+                if (parameterPilotPoint.UsedInView && !m_ppoints3DGuids.ContainsKey((IPilotPoint)parameterPilotPoint.Plugin))
                 {
                     m_ppoints3DGuids.Add((IPilotPoint)parameterPilotPoint.Plugin, m_viewControl.Add(parameterPilotPoint.Plugin));
                 }
@@ -546,7 +547,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
             {
                 if (components != null)
                     components.Dispose();
-                splitContainer1.Dispose();
+                // The controls exist only once Initialize has run.
+                if (splitContainer1 != null)
+                    splitContainer1.Dispose();
             }
             base.Dispose(disposing);
         }

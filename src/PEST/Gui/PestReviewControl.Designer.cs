@@ -12,7 +12,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                 if(components != null)
                     components.Dispose();
 
-                panel1.Dispose();
+                // The controls exist only once Initialize has run.
+                if(panel1 != null)
+                    panel1.Dispose();
             }
 
             base.Dispose(disposing);

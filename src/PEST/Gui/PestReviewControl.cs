@@ -43,6 +43,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
 
             base.Initialize();
 
+            // The view of an earlier pass is released before a new one replaces it.
+            if (m_view3D != null)
+                m_view3D.Dispose();
             m_view3D = new View3D();
             SetViewer(m_view3D);
             
@@ -257,7 +260,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                     {
                         comboBox.DroppedDown = true;
                         // m_selectedRowIndex records which row the handler will rewrite. The
-                        // handler removes itself after the first selection change.
+                        // handler removes itself after the first selection change, in this cell or
+                        // any other.
                         comboBox.SelectedIndexChanged += m_currentEventHandler;
                         m_selectedRowIndex = e.RowIndex;
                     }
@@ -297,6 +301,13 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
         private void transformationComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             ComboBox comboBox = (ComboBox)sender;
+            // The grid's combo columns share one editing combo box, which keeps this handler when
+            // the list is left unchanged; a change in any other cell only removes it.
+            if (pestParameterDataGrid.CurrentCell.RowIndex != m_selectedRowIndex || pestParameterDataGrid.CurrentCell.ColumnIndex != pestParameterDataGrid.Columns["Transformation"].Index)
+            {
+                comboBox.SelectedIndexChanged -= m_currentEventHandler;
+                return;
+            }
             IModel PestParameters = m_pestModel.PestParameters;
             DataGridViewComboBoxCell comboCell = (DataGridViewComboBoxCell)pestParameterDataGrid.Rows[m_selectedRowIndex].Cells["IsTiedTo"];
             List<string> items = new List<string>();
@@ -310,8 +321,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                 }
                 comboCell.DataSource = items.ToArray();
                 // The first candidate is preselected. If the model holds only this one parameter,
-                // the list is empty and items[0] throws.
-                comboCell.Value = items[0];
+                // the list is empty and the cell is left without a value.
+                comboCell.Value = items.Count > 0 ? items[0] : null;
             }
             else
             {

@@ -43,9 +43,10 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
             }
             set
             {
-                // Drops the old viewer's event bindings before the new viewer replaces it; the new
-                // value must not be null, since Dock is set on it directly.
-                if( m_viewer != null && m_eventBinder != null )
+                // Drops the old viewer's event bindings before the new viewer replaces it, also
+                // after Deinitialize; the new value must not be null, since Dock is set on it
+                // directly.
+                if( m_eventBinder != null )
                 {
                     m_eventBinder.Unsubscribe();
                 }
@@ -97,7 +98,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
         }
         public void Unsubscribe()
         {
-            if( m_viewer != null && m_eventBinder != null )
+            // The bindings are dropped also after Deinitialize has released the viewer.
+            if( m_eventBinder != null )
             {
                 m_eventBinder.Unsubscribe();
             }
@@ -162,8 +164,12 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
         /// </summary>
         private void nUpDownTransparancy_ValueChanged( object sender, EventArgs e )
         {
-            // Reads m_viewer without a check, so the Viewer setter must have run before this fires
-            // or before Add is called.
+            // Without a viewer, before the Viewer setter has run or after Deinitialize, there is
+            // nothing to restyle.
+            if( m_viewer == null )
+            {
+                return;
+            }
             for (int i = 0; i < this.m_viewer.Count; i++)
             {
                 object model = m_viewer.GetObjectByIndex( i );
