@@ -33,7 +33,8 @@ namespace PestHost
         private Host(string dataFolder)
         {
             Project = new Project(dataFolder, new CoordinateSystem(new Coordinate(32632)),
-                new UnitSettings(new UnitCategory("Length", new Unit("m")), new UnitCategory("Time", new Unit("d"))));
+                new UnitSettings(new UnitCategory("Length", new Unit("m")), new UnitCategory("Time", new Unit("d")),
+                    new UnitCategory("Concentration", new Unit("mg/L"))));
             Plugins = new PluginManager();
             CMs = new CMManager();
             Workflows = new WorkflowManager();

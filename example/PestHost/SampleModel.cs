@@ -141,7 +141,7 @@ namespace PestHost
 
         private static Well HeadWell(string name, double x, double y, params double[] heads)
         {
-            return ObservedWell(name, x, y, ObservationType.Head, "Observed Head", "Head observation data", heads);
+            return ObservedWell(name, x, y, ObservationType.Head, "Observed Head", "Head observation date", heads);
         }
 
         private static Well ConcentrationWell(string name, double x, double y, params double[] concentrations)

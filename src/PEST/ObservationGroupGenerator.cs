@@ -136,8 +136,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                          // Unboxing casts need the stored type to be exactly double and DateTime.
                          // A DBNull or other type throws InvalidCastException, and a missing
                          // column throws ArgumentException.
-                         double value = (double)(rowObs["Observed Head"]);
-                         DateTime time = (DateTime)(rowObs["Head observation data"]);
+                         double value = (double)(rowObs[valueCol]);
+                         DateTime time = (DateTime)(rowObs[timeCol]);
                          Observation o = factory.CreateObservation(value, time);
                          obsPt.AddObservation(o.Id, o);
                          obsPlugin.AddObservationPoint(obsPt.Id, obsPt);

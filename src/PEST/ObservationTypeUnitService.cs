@@ -8,13 +8,13 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
     public class ObservationTypeUnitService
     {
         /// <summary>
-        /// TargetType is not read, so every observation type gets the project's default length unit
-        /// description.
+        /// Concentrations get the project's default concentration unit description; heads and
+        /// drawdowns its default length unit description.
         /// </summary>
         public static string GetUnit(ObservationType TargetType)
         {
             Project project = (Project)ServiceManager.Services.Get<IProjectInformationService>().ProjectSettings;
-            return project.UnitSettings["Length"].DefaultUnit.Description;
+            return project.UnitSettings[TargetType == ObservationType.Concentration ? "Concentration" : "Length"].DefaultUnit.Description;
         }
     }
 }

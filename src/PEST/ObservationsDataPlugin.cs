@@ -28,6 +28,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
     using System.Runtime.Remoting.Messaging;
     using System.Collections;
     using System.Drawing;
+    using System.Globalization;
     using Portal.Infrastructure.Interface;
     using WH.Common;
 
@@ -441,21 +442,19 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                         IObservationPoint obspt = obj as IObservationPoint;
                         for (int i = 0; i < obspt.ObservationCount; i++)
                         {
-                            List<string> items = new List<string> { id.Caption, obspt.X.ToString(), obspt.Y.ToString() };
+                            List<string> items = new List<string> { id.Caption, obspt.X.ToString(CultureInfo.InvariantCulture), obspt.Y.ToString(CultureInfo.InvariantCulture) };
                             IObservation obs = obspt.GetObservationByIndex(i) as IObservation;
                             items.Add((obs as IIdentifiable).Caption.ToString());
-                            items.Add(obspt.Z.ToString());
-                            if (nuGrid == null)
+                            items.Add(obspt.Z.ToString(CultureInfo.InvariantCulture));
+                            Tuple<int, int, int> lrc = new Tuple<int, int, int>(0, 0, 0);
+                            // A point outside the grid has no layer, as when there is no grid.
+                            if (nuGrid == null || !nuGrid.TryPointToLayerRowColumn(obspt.X, obspt.Y, obspt.Z, out lrc))
                             {
                                 items.Add("Unknown");
                             }
                             else
                             {
-                                Tuple<int, int, int> lrc = new Tuple<int, int, int>(0, 0, 0);
-                                nuGrid.TryPointToLayerRowColumn(obspt.X, obspt.Y, obspt.Z, out lrc);
-                                // Layers in the sheet are one-based. A point outside the grid
-                                // keeps the initial (0,0,0) only if the try call leaves it in
-                                // place.
+                                // Layers in the sheet are one-based.
                                 int layer = lrc.Item1 + 1; // layer is 1 to n, not 0 to n-1
                                 items.Add(layer.ToString());
                             }
@@ -464,8 +463,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                             // LoadFromCSV adds the start date back.
                             double time2 = CalendarConverter.Gregorian2ModifiedJulian(obs.Time);
                             time2 -= modelStartDate;
-                            items.Add(time2.ToString());
-                            items.Add(obs.Value.ToString());
+                            items.Add(time2.ToString(CultureInfo.InvariantCulture));
+                            items.Add(obs.Value.ToString(CultureInfo.InvariantCulture));
                             csvWriter.WriteSeparatedItems(items);
                         }
                     }
@@ -508,17 +507,17 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                             newPoint = new ObservationPoint();
                             newPoint.Id = Guid.NewGuid();
                             newPoint.Caption = wellName;
-                            newPoint.X = Convert.ToDouble(s[1]);
-                            newPoint.Y = Convert.ToDouble(s[2]);
-                            newPoint.Z = Convert.ToDouble(s[4]);
+                            newPoint.X = Convert.ToDouble(s[1], CultureInfo.InvariantCulture);
+                            newPoint.Y = Convert.ToDouble(s[2], CultureInfo.InvariantCulture);
+                            newPoint.Z = Convert.ToDouble(s[4], CultureInfo.InvariantCulture);
                             well.Add(newPoint);
                         }
                         Observation newObs = new Observation();
                         newObs.Id = Guid.NewGuid();
                         newObs.Caption = s[3];
-                        double gt2 = Convert.ToDouble(s[6])+modelStartDate;
+                        double gt2 = Convert.ToDouble(s[6], CultureInfo.InvariantCulture)+modelStartDate;
                         newObs.Time = CalendarConverter.ModifiedJulian2Gregorian(gt2);
-                        newObs.Value = Convert.ToDouble(s[7]);
+                        newObs.Value = Convert.ToDouble(s[7], CultureInfo.InvariantCulture);
                         newPoint.AddObservation(newObs.Id, newObs);
                     }
                 }
@@ -818,20 +817,26 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             try
             {
                 ValidationRules.CheckRules();
-                // Serialization mode is switched to File only for the base Save call. If Save
-                // throws, the mode stays File, because the catches below do not reset it.
+                // Serialization mode is switched to File only for the base Save call, and set
+                // back also when Save throws.
                 SerializationMode = SerializationMode.File;
-                Save();     // Call BusinessBase.Save()
-                SerializationMode = SerializationMode.ChildObject;
+                try
+                {
+                    Save();     // Call BusinessBase.Save()
+                }
+                finally
+                {
+                    SerializationMode = SerializationMode.ChildObject;
+                }
             }
             catch (System.Runtime.Serialization.SerializationException)
             {
-            	
+                return false;
             }
             catch (Csla.Validation.ValidationException)
             {
+                return false;
             }
-            // The result is true even when validation or serialization failed.
             return true;
         }
         
@@ -1291,16 +1296,16 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                                 // bore file and every sample line for that point, so the two files
                                 // stay linked.
                                 string boreID = GetBoreName(ref obsWellCounter);
-                                swBore.WriteLine("{0} {1} {2} {3}", boreID, point.X, point.Y, GetObservationPointLayer(point));
+                                swBore.WriteLine(String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", boreID, point.X, point.Y, GetObservationPointLayer(point)));
 
                                 // The observations are read once into an array so the sample file
                                 // and the control-file observations see the same sequence.
                                 observations[ind] = GetObservationEnumerator(ids[ind]).Select(o => o).ToArray();
                                 foreach (var obs in observations[ind])
                                 {
-                                    swObs.WriteLine("{0} {1} {2} {3}", boreID,
+                                    swObs.WriteLine(String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", boreID,
                                         obs.Time.ToString("MM/dd/yyyy", new System.Globalization.DateTimeFormatInfo { DateSeparator = "/" }),
-                                        obs.Time.ToString("HH:mm:ss"), obs.Value);
+                                        obs.Time.ToString("HH:mm:ss", CultureInfo.InvariantCulture), obs.Value));
 
                                     Aqualego.Business.DomainModel.Pest.Observation pestObs = pcf.E_Observations.Observations.AddNew();
                                     pestObs.ObgNme = og.ObgNme;
@@ -1364,9 +1369,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 // The start date uses the same month/day/year format as the sample file so both
                 // sides read dates the same way.
                 sw.WriteLine(startDate.ToString("MM/dd/yyyy", new System.Globalization.DateTimeFormatInfo { DateSeparator = "/" }));
-                sw.WriteLine(startDate.ToString("HH:mm:ss"));
+                sw.WriteLine(startDate.ToString("HH:mm:ss", CultureInfo.InvariantCulture));
                 sw.WriteLine(layers);
-                sw.WriteLine(timeExtrapolationLimit.ToString());
+                sw.WriteLine(timeExtrapolationLimit.ToString(CultureInfo.InvariantCulture));
                 sw.WriteLine("pest.mod2obs.out");
             }
         }

@@ -1,8 +1,11 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Evnevel.Business.Services.ApiInterface.SemanticModelInterface;
 using PestHost;
@@ -61,6 +64,40 @@ namespace PEST.Tests
             Assert.Equal(new[] { "A", "B", "A" }, group.ObervationPoints.Cast<ObservationPoint>().Select(p => p.Caption));
             ObservationPoint first = (ObservationPoint)group.GetObservationPointByIndex(0);
             Assert.Equal(new[] { 1.0, 2.0, 3.0, 2.0 }, new[] { first.X, first.Y, first.Z, (double)first.ObservationCount });
+        }
+
+        [Fact]
+        public void SheetOfAPointOutsideTheGridHasNoLayer()
+        {
+            Host host = TestHost.Start();
+            ObservationsDataPlugin group = SampleGroup(host);
+            string sheet = Path.Combine(host.Project.DataRepository, "outside.csv");
+            ((ObservationPoint)group.GetObservationPointByIndex(0)).X = 2000;
+
+            Assert.Empty(TestHost.Answering(DialogResult.OK, () => Assert.True(group.SaveToCSV(sheet, host.Project.UnitSettings.UnitCategories, 0))));
+
+            Assert.StartsWith("W1,2000,250,W1_1,50,Unknown,", File.ReadAllLines(sheet)[1]);
+        }
+
+        [Fact]
+        public void SheetKeepsItsNumbersWhereTheDecimalSeparatorIsAComma()
+        {
+            Host host = TestHost.Start();
+            ObservationsDataPlugin group = SampleGroup(host);
+            string sheet = Path.Combine(host.Project.DataRepository, "comma.csv");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(group.SaveToCSV(sheet, host.Project.UnitSettings.UnitCategories, 0));
+                Assert.True(group.LoadFromCSV(sheet, 0));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(95.2, group.Observations[0].Value);
         }
 
         [Fact]
@@ -150,6 +187,22 @@ namespace PEST.Tests
             Assert.Equal(Guid.Empty, asked[ApiKeys.cConcentrationObservationsId]);
             Assert.Equal(host.Sample.ConcentrationWells.Id, asked["wellId"]);
             Assert.Equal(((IIdentifiable)host.PestModel.Observations.GetObjectByIndex(1)).Id, concentrations);
+            Assert.Equal("mg/L", ((ObservationsDataPlugin)host.PestModel.Observations.GetObjectByIndex(1)).Unit);
+        }
+
+        [Fact]
+        public void GeneratorMakesAGroupOfEachWellSetsObservations()
+        {
+            Host host = TestHost.Start();
+            Type type = typeof(ObservationsDataPlugin).Assembly.GetType("Velroren.Welnenex.AquaMod.Business.PEST.ObservationGroupGenerator");
+            object generator = Activator.CreateInstance(type);
+            type.GetMethod("Add").Invoke(generator, new object[] { host.Sample.Wells });
+            type.GetMethod("Add").Invoke(generator, new object[] { host.Sample.ConcentrationWells });
+
+            type.GetMethod("CreateObservations").Invoke(generator, null);
+
+            List<IObservationGroup> groups = (List<IObservationGroup>)type.GetProperty("ObservationGroups").GetValue(generator);
+            Assert.Equal(new[] { 95.2, 12.5 }, groups.Select(g => ((ObservationsDataPlugin)g).Observations[0].Value));
         }
 
         /// <summary>

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTree;
 using PestHost;
@@ -97,6 +99,26 @@ namespace PEST.Tests
             Assert.Equal(8, project.C_Parameters.Parameters.Count);
             Assert.Equal(8, System.Text.Encoding.UTF8.GetString(coordinates.ToArray()).Trim().Split('\n').Length);
             Assert.Equal(new[] { "pg_1" }, ((Dictionary<string, double>)context["HardPointList"]).Keys);
+        }
+
+        [Fact]
+        public void SampleFileKeepsAPointWhereTheDecimalSeparatorIsAComma()
+        {
+            Host host = SampleForPest();
+            PestInput input = new PestInput(host);
+            ObservationsDataPlugin group = (ObservationsDataPlugin)host.PestModel.Observations.GetObjectByIndex(0);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                group.UpdatePestModel(new PestProject(), input.ObservationContext(group));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal("BH1 01/31/2010 00:00:00 95.2", File.ReadAllLines(Path.Combine(input.RunFolder, "pest.heads.smp"))[0]);
         }
 
         [Fact]

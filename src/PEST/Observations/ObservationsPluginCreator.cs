@@ -14,8 +14,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Observations
     public class ObservationsPluginCreator
     {
         /// <summary>
-        /// Returns Guid.Empty when the well is null or when the response holds no observation wells
-        /// key.
+        /// Returns Guid.Empty when the well is null or when the response holds no id under the key
+        /// sent for the well's observation type.
         /// </summary>
         public static Guid ToObservationPlugin(IWells wellObject, Guid modelRunId, int updateMethodIndex)
         {
