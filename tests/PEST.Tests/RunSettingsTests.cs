@@ -149,6 +149,26 @@ namespace PEST.Tests
         }
 
         [Fact]
+        public void SampleFileKeepsAPointWhereTheDecimalSeparatorIsAComma()
+        {
+            Host host = SampleForPest();
+            PestInput input = new PestInput(host);
+            ObservationsDataPlugin group = (ObservationsDataPlugin)host.PestModel.Observations.GetObjectByIndex(0);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                group.UpdatePestModel(new PestProject(), input.ObservationContext(group));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal("BH1 01/31/2010 00:00:00 95.2", File.ReadAllLines(Path.Combine(input.RunFolder, "pest.heads.smp"))[0]);
+        }
+
+        [Fact]
         public void AMissingRunFolderIsReported()
         {
             Host host = SampleForPest();
