@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using PestHost;
 using Velroren.Welnenex.AquaMod.Backbone;
@@ -164,6 +165,24 @@ namespace PEST.Tests
 
             Send(Event_Type.DELETE_STAKEHOLDER, Event_Attr_List.STAKEHOLDER_ID, child);
             Assert.Equal(0, ((IPluginContainer)collection).ItemCount);
+
+            // A collection read from older data, saved before it had a child list, adopts too.
+            SerializationInfo saved = new SerializationInfo(typeof(PilotPointsCollectionPlugin), new FormatterConverter());
+            collection.GetObjectData(saved, new StreamingContext());
+            SerializationInfo older = new SerializationInfo(typeof(PilotPointsCollectionPlugin), new FormatterConverter());
+            foreach (SerializationEntry entry in saved)
+            {
+                if (entry.Name != "m_childObjects")
+                {
+                    older.AddValue(entry.Name, entry.Value, entry.ObjectType);
+                }
+            }
+            PilotPointsCollectionPlugin loaded = new PilotPointsCollectionPlugin(older, new StreamingContext());
+            Event created = new Event(null, Event_Type.CHILD_CREATED);
+            created.SetAttribute(Event_Attr_List.PARENT_ID, host.Sample.ModflowModel.Id);
+            created.SetAttribute(Event_Attr_List.CHILDREN, new List<Guid> { child });
+            loaded.Command(created);
+            Assert.Equal(1, ((IPluginContainer)loaded).ItemCount);
         }
 
         [Fact]

@@ -118,10 +118,10 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 IViewer activeViewer = Container.GetService<IPluginManager>().CurrentView as IViewer;
                 if (activeViewer != null)
                 {
-                    // A viewer that is not also an IModel gives null here, and the next line then
-                    // throws. That exception ends up in the catch below.
+                    // A viewer that is not also an IModel gives null here and gets no style
+                    // settings.
                     IModel cv = activeViewer as IModel;
-                    if (cv.GetObjectById(m_id) != null)
+                    if (cv != null && cv.GetObjectById(m_id) != null)
                     {
 						activeViewer.PrepareStyleSettings(this);
                     }
@@ -819,9 +819,8 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         #region IPersistable Members
 
         /// <summary>
-        /// Saves with ByReference mode, then restores ByValue. If Save throws, the mode is left as
-        /// ByReference. MarkDirty forces the save to run even when nothing has changed. The path
-        /// argument is not used.
+        /// Saves with ByReference mode, then restores ByValue, also when Save throws. MarkDirty
+        /// forces the save to run even when nothing has changed. The path argument is not used.
         /// </summary>
         public bool Save(string path)
         {
@@ -830,7 +829,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             {
                 m_serializationMode = SerializationMode.ByReference;
                 this.Save();
-                m_serializationMode = SerializationMode.ByValue;
             }
             catch (SerializationException sex)
             {
@@ -838,6 +836,10 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                      InternalException.Errors.Unknown,
                     "Error serializing PestOptimizationModelPlugin!",
                     sex);
+            }
+            finally
+            {
+                m_serializationMode = SerializationMode.ByValue;
             }
             return true;
         }
@@ -951,7 +953,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         {
             PropertyTable info = (PropertyTable)general[StringKey.Path_General_Info];
             info["Name"] = Caption;
-            info["Type"] = "Cell Zone";
+            info["Type"] = "PEST Optimization Model";
             info["DataSource"] = AquaModResourceManager.GetResStringNoThrow("Label_UserCreated");
             info["Description"] = Description;
 
@@ -1332,8 +1334,8 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             #region IPestOptimizationModel Members
 
             /// <summary>
-            /// Asks for confirmation, then removes the associated workflow before the model-run
-            /// node. Every exception is swallowed, so a failure in either step is silent, and a
+            /// Asks for confirmation, then removes the associated workflow, if there is one, before
+            /// the model-run node. A failure in either step is logged and shown to the user, and a
             /// workflow already removed is not restored.
             /// </summary>
             [Action(Action_Type.Delete, "Delete PEST Optimization Run")]
@@ -1348,14 +1350,19 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                         RemoveThisNode();
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Logger.LogException(ex);
+                    Util.ShowErrorMsg(ex.Message);
+                }
             }
 
             private void RemoveWorkflow()
             {
                 Guid wfId = FindAssociatedWorkflow();
                 IWorkflowManager wm = Container.ProjectContainer.Resolve<IWorkflowManager>();
-                wm.RemoveWorkflow(wfId);
+                if (wfId != Guid.Empty)
+                    wm.RemoveWorkflow(wfId);
             
             }
 
@@ -1386,7 +1393,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                     Guid[] associated=wm.AssociatedWith(id).ToArray();
                 }
                 // Returns the first owned project workflow associated with this run. When none
-                // matches, the result is Guid.Empty, and that is then passed to RemoveWorkflow.
+                // matches, the result is Guid.Empty, and RemoveWorkflow then removes none.
                 return (from wfId in wm.GetProjectWorkflows(WorkflowFilter.Owned) where wm.AssociatedWith(this.Id, wfId) select wfId).FirstOrDefault();
 
             }

@@ -108,7 +108,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 {
                     // Style settings are prepared only when the current view actually contains
                     // this object.
-                    if ((viewer as IModel).GetObjectById(m_id) != null)
+                    if (viewer is IModel && ((IModel)viewer).GetObjectById(m_id) != null)
                     {
                         viewer.PrepareStyleSettings(this);
                     }
@@ -400,8 +400,8 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                     return;
                 }
                 Persistence.Instance.DataPortal_Fetch(criteria.Value, this, ref promizedObject);
-                // The action list is rebuilt because it is NonSerialized and so is not restored by
-                // the persistence fetch.
+                // The action list is rebuilt because the one copied from the object read binds its
+                // handlers to that object.
                 MakeActionList();
                 Parenter.ForceOwnership(criteria.Value, this, false);
                 // The object is added to the cache only after ownership is set, so later fetches
@@ -513,6 +513,13 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 // fetch, is rethrown as one InvalidConfiguration error that wraps the original
                 // exception.
                 throw new InternalException((Enum)InternalException.Errors.InvalidConfiguration, "Error on instantiating and serializing ObservationsCollectionPlugin", ex);
+            }
+            // The action list and the schema getter are NonSerialized, so they are built again
+            // here as the private constructor builds them.
+            InfrastructureInit();
+            if (m_manifest.Properties.Contains("Geometry"))
+            {
+                m_getSchema = delegate() { return (string)m_manifest.Properties["Geometry"]; };
             }
         }
         #endregion
@@ -834,16 +841,19 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             MarkDirty();
             try
             {
-                // StoreOnly is set only for the duration of Save(). If Save() throws, the mode is
-                // not reset to All, because the reset runs only after a successful save.
+                // StoreOnly is set only for the duration of Save(); the mode is reset to All even
+                // when Save() throws.
                 m_serializationMode = SerializationMode.StoreOnly;
 
                 Save();
-                m_serializationMode = SerializationMode.All;
             }
             catch (SerializationException ex)
             {
                 throw new InternalException(InternalException.Errors.SerializationFault, "Error serializing ObservationsCollectionPlugin!", ex);
+            }
+            finally
+            {
+                m_serializationMode = SerializationMode.All;
             }
 
             return true;
@@ -945,7 +955,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         {
             PropertyTable pt = (PropertyTable)general[StringKey.Path_General_Info];
             pt["Name"] = Caption;
-            pt["Type"] = "Cell Zone";
+            pt["Type"] = "PEST Observations Collection";
             pt["DataSource"] = AquaModResourceManager.GetResStringNoThrow("Label_UserCreated");
             pt["Description"] = Description;
             pt["Id"] = m_id.ToString();

@@ -444,7 +444,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		#region CSLA
 		/// <summary>
 		/// Forces a save by marking the object dirty and persists it in Binary mode. The path
-		/// argument is not used. If Save throws, the mode is not switched back to Visual. Only
+		/// argument is not used. The mode is switched back to Visual even when Save throws. Only
 		/// SerializationException is wrapped; other exceptions propagate unchanged.
 		/// </summary>
 		public bool Save(string path)
@@ -454,12 +454,15 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 			{
 				m_serializationMode = SerializationMode.Binary;
 				Save();
-				m_serializationMode = SerializationMode.Visual;
 			}
 			catch (SerializationException SEe)
 			{
 				throw new InternalException(Exceptions.InternalException.Errors.PluginCollectionSerialize,
 					"Error serializing PestParamCollectionPlugin!", SEe);
+			}
+			finally
+			{
+				m_serializationMode = SerializationMode.Visual;
 			}
 
 			return true;

@@ -191,7 +191,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 
 				// Style defaults are prepared only when the topmost view actually contains this
 				// object.
-				if (topmostViewer != null && (topmostViewer as IModel).GetObjectById(m_id) != null)
+				if (topmostViewer is IModel && ((IModel)topmostViewer).GetObjectById(m_id) != null)
 					topmostViewer.PrepareStyleSettings(this);
 			}
 			catch (Exception ex)

@@ -178,7 +178,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 {
                     // Style settings are prepared only when the current view actually contains
                     // this object.
-                    if (((IModel)viewer).GetObjectById(m_id) != null)
+                    if (viewer is IModel && ((IModel)viewer).GetObjectById(m_id) != null)
                         viewer.PrepareStyleSettings(this);
                 }
             }
@@ -969,15 +969,18 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             try
             {
                 // BaseAndWinform is active only for the duration of base.Save(), so GetObjectData
-                // can include the SkipSerialization fields. The mode is reset afterwards, but only
-                // on success. If Save throws, the mode stays BaseAndWinform.
+                // can include the SkipSerialization fields. The mode is reset afterwards, also
+                // when Save throws.
                 m_serializationMode = SerializationMode.BaseAndWinform;
                 base.Save();
-                m_serializationMode = SerializationMode.BaseOnly;
             }
             catch (SerializationException ex)
             {
                 throw new InternalException(InternalException.Errors.Persistence_SavePlugin, "Error serializing PestZonesCollectionPlugin!", ex);
+            }
+            finally
+            {
+                m_serializationMode = SerializationMode.BaseOnly;
             }
 
             return true;

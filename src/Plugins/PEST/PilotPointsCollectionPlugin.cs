@@ -109,9 +109,9 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                             // The Contains check keeps the child list free of duplicates, and
                             // REGISTER_STAKEHOLDER is sent once per newly adopted child, never
                             // again for the same id.
-                            if (!m_childObjects.Contains(cmObj))
+                            if (!ChildObjects.Contains(cmObj))
                             {
-                                m_childObjects.Add(cmObj);
+                                ChildObjects.Add(cmObj);
 
                                 IEvent evt = new Event(this, Event_Type.REGISTER_STAKEHOLDER);
 
@@ -127,7 +127,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                         // The stakeholder id is removed from the child list; removing an id that
                         // is not present does nothing.
                         Guid parentId = (Guid)eventArg.GetAttribute(Event_Attr_List.STAKEHOLDER_ID);
-                        m_childObjects.Remove(parentId);
+                        ChildObjects.Remove(parentId);
                     }
                     break;
 
@@ -143,7 +143,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 IViewer activeView = Container.GetService<IPluginManager>().CurrentView as IViewer;
                 // Style settings are prepared only when the active viewer is a model that contains
                 // this object; any failure is logged and reported to the user instead of thrown.
-                if (activeView != null && (activeView as IModel).GetObjectById(m_id) != null)
+                if (activeView is IModel && ((IModel)activeView).GetObjectById(m_id) != null)
                 {
                     activeView.PrepareStyleSettings(this);
                 }
@@ -857,14 +857,17 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             try
             {
                 // Save mode is set only for the duration of the save so SkipSerialization fields
-                // are left out; if Save throws, the mode is not reset to Default.
+                // are left out; the mode is reset to Default even when Save throws.
                 m_serializationMode = SerializationMode.Save;
                 Save();
-                m_serializationMode = SerializationMode.Default;
             }
             catch (SerializationException inner)
             {
                 throw new InternalException(InternalException.Errors.SerializeObject, "Error serializing PilotPointsCollectionPlugin!", inner);
+            }
+            finally
+            {
+                m_serializationMode = SerializationMode.Default;
             }
             return true;
         }

@@ -31,15 +31,17 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             try
             {
                 m_serializationMode = SerializationMode.File;
-                // If Save throws, the mode is not reset to Normal, so later serialization still
-                // runs in File mode.
+                // The mode is reset to Normal even when Save throws.
                 Save();
-                m_serializationMode = SerializationMode.Normal;
             }
             catch (SerializationException e)
             {
                 throw new InternalException(InternalException.Errors.Unknown,
                                             "Error serializing ZoneParameterPlugin!", e);
+            }
+            finally
+            {
+                m_serializationMode = SerializationMode.Normal;
             }
 
             return true;

@@ -201,7 +201,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 {
                     // Style settings are prepared only when the current viewer is also an IModel
                     // that already contains this object.
-                    var objInModel = ((IModel) viewer).GetObjectById(m_id);
+                    var objInModel = viewer is IModel ? ((IModel) viewer).GetObjectById(m_id) : null;
                     if (objInModel != null)
                     {
                         viewer.PrepareStyleSettings((object) this);
