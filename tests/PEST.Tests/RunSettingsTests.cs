@@ -76,6 +76,7 @@ namespace PEST.Tests
             PestParameterPlugin kx = Parameter(host, "kx");
             kx.IsForPEST = true;
             FormWizard wizard = host.PestRunSettings();
+            ((UltraTreeNode)TestHost.Find<UltraTree>(wizard, "ultraTreeObservationGroup").Nodes[0].Nodes[0]).CheckedState = CheckState.Checked;
             wizard.Next();
             DataGridView review = TestHost.Find<DataGridView>(wizard, "pestParameterDataGrid");
 
