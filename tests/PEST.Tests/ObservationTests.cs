@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Evnevel.Business.Services.ApiInterface.SemanticModelInterface;
 using PestHost;
@@ -85,17 +83,11 @@ namespace PEST.Tests
             Host host = TestHost.Start();
             ObservationsDataPlugin group = SampleGroup(host);
             string sheet = Path.Combine(host.Project.DataRepository, "comma.csv");
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try
+            TestHost.InCulture("de-DE", () =>
             {
                 Assert.True(group.SaveToCSV(sheet, host.Project.UnitSettings.UnitCategories, 0));
                 Assert.True(group.LoadFromCSV(sheet, 0));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            });
 
             Assert.Equal(95.2, group.Observations[0].Value);
         }

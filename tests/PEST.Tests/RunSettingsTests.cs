@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTree;
 using PestHost;
@@ -132,16 +130,7 @@ namespace PEST.Tests
             context["GetHardPointOptionForPilotPoint"] = (Func<Guid, string, int, int, bool>)((id, type, zone, index) => index == 1);
 
             // The files take decimal points whatever the culture.
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                set.UpdatePestModel(project, context);
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            TestHost.InCulture("de-DE", () => set.UpdatePestModel(project, context));
 
             Assert.Equal(8, project.C_Parameters.Parameters.Count);
             Assert.Equal(8, System.Text.Encoding.UTF8.GetString(coordinates.ToArray()).Trim().Split('\n').Length);
@@ -155,16 +144,7 @@ namespace PEST.Tests
             Host host = SampleForPest();
             PestInput input = new PestInput(host);
             ObservationsDataPlugin group = (ObservationsDataPlugin)host.PestModel.Observations.GetObjectByIndex(0);
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                group.UpdatePestModel(new PestProject(), input.ObservationContext(group));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            TestHost.InCulture("de-DE", () => group.UpdatePestModel(new PestProject(), input.ObservationContext(group)));
 
             Assert.Equal("BH1 01/31/2010 00:00:00 95.2", File.ReadAllLines(Path.Combine(input.RunFolder, "pest.heads.smp"))[0]);
         }
