@@ -217,9 +217,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
             foreach (ParametersPilotPoint parameterPilotPoint in pilotPoints)
             {
                 // As in the grid's handler, a plugin listed twice is shown once.
-                if (parameterPilotPoint.UsedInView && !m_ppoints3DGuids.ContainsKey((IPilotPoint)parameterPilotPoint.Plugin))
+                if (parameterPilotPoint.UsedInView && !m_ppoints3DGuids.ContainsKey(parameterPilotPoint.Plugin))
                 {
-                    m_ppoints3DGuids.Add((IPilotPoint)parameterPilotPoint.Plugin, m_viewControl.Add(parameterPilotPoint.Plugin));
+                    m_ppoints3DGuids.Add(parameterPilotPoint.Plugin, m_viewControl.Add(parameterPilotPoint.Plugin));
                 }
             }
             }
@@ -452,9 +452,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                             PilotPoint.UsedInView = true;
                             // Pilot points are keyed by their plugin object, so the same plugin
                             // appearing twice is shown once.
-                            if (!m_ppoints3DGuids.ContainsKey((IPilotPoint)PilotPoint.Plugin))
+                            if (!m_ppoints3DGuids.ContainsKey(PilotPoint.Plugin))
                             {
-                                m_ppoints3DGuids.Add((IPilotPoint)PilotPoint.Plugin, m_viewControl.Add(PilotPoint.Plugin));
+                                m_ppoints3DGuids.Add(PilotPoint.Plugin, m_viewControl.Add(PilotPoint.Plugin));
                                 // A redraw is forced here after adding a point; the zone handler
                                 // does not do this.
                                 m_viewControl.Invalidate();
@@ -463,10 +463,10 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                         else
                         {
                             PilotPoint.UsedInView = false;
-                            if (m_ppoints3DGuids.ContainsKey((IPilotPoint)PilotPoint.Plugin))
+                            if (m_ppoints3DGuids.ContainsKey(PilotPoint.Plugin))
                             {
-                                m_viewControl.Remove(m_ppoints3DGuids[(IPilotPoint)PilotPoint.Plugin]);
-                                m_ppoints3DGuids.Remove((IPilotPoint)PilotPoint.Plugin);
+                                m_viewControl.Remove(m_ppoints3DGuids[PilotPoint.Plugin]);
+                                m_ppoints3DGuids.Remove(PilotPoint.Plugin);
                             }
                         }
                     }
