@@ -152,9 +152,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
 
         private void chkListBoxParameters_SelectedIndexChanged(object sender, EventArgs e)
         {
-            IPestParameter selectedoObject = (IPestParameter)this.chkListBoxParameters.SelectedItem;
+            IPestParameter selectedObject = (IPestParameter)this.chkListBoxParameters.SelectedItem;
 
-            if (selectedoObject != null)
+            if (selectedObject != null)
             {
             m_selected = true;
             // Every 3D object of the previous parameter is removed before the Guid maps are
@@ -169,10 +169,10 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
             }
             m_zones3DGuids.Clear();
             m_ppoints3DGuids.Clear();
-            List<IPestZone> zones = selectedoObject.Zones();
+            List<IPestZone> zones = selectedObject.Zones();
             // The selected parameter must be a PestParameterPlugin for its pilot points to be
             // read.
-            List<ParametersPilotPoint> pilotPoints = ((PestParameterPlugin)selectedoObject).PestParametersPilotPoints;
+            List<ParametersPilotPoint> pilotPoints = ((PestParameterPlugin)selectedObject).PestParametersPilotPoints;
             List<PestZonePlugin> input = new List<PestZonePlugin>();
 
             // Zones without a caption are named by their 1-based position among this parameter's
@@ -191,7 +191,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
             grdPilotPointPestEdit.DataSource = pilotPoints;
             // Zone and point optimize boxes can only be edited while the parameter itself is
             // ticked; unticking it greys them out.
-            if (selectedoObject.IsForPEST)
+            if (selectedObject.IsForPEST)
                 {
                     grdZonePestEdit.Columns["ZoneOptimization"].ReadOnly = false;
                     grdPilotPointPestEdit.Columns["PPOptimization"].ReadOnly = false;
@@ -398,12 +398,12 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                             }
                             if (!usedInOpt)
                             {
-                                IPestParameter selectedoObject = (IPestParameter)this.chkListBoxParameters.SelectedItem;
-                                if (selectedoObject != null)
+                                IPestParameter selectedObject = (IPestParameter)this.chkListBoxParameters.SelectedItem;
+                                if (selectedObject != null)
                                 {
-                                    if (selectedoObject.IsForPEST)
+                                    if (selectedObject.IsForPEST)
                                     {
-                                        selectedoObject.IsForPEST = false;
+                                        selectedObject.IsForPEST = false;
                                         // Raise m_programChecker around the call, as
                                         // SetItemCheckState fires ItemCheck synchronously; without
                                         // it the handler would clear every zone and point flag.
@@ -416,14 +416,14 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                         }
                         else
                         {
-                            IPestParameter selectedoObject = (IPestParameter)this.chkListBoxParameters.SelectedItem;
+                            IPestParameter selectedObject = (IPestParameter)this.chkListBoxParameters.SelectedItem;
                             cell.EditingCellFormattedValue = true;
                             pestZone.UsedInOpt = true;
-                            if (selectedoObject != null)
+                            if (selectedObject != null)
                             {
-                                if (!selectedoObject.IsForPEST)
+                                if (!selectedObject.IsForPEST)
                                 {
-                                    selectedoObject.IsForPEST = true;
+                                    selectedObject.IsForPEST = true;
                                     // Same guard as above, so checking the parameter here does not
                                     // tick every zone and point.
                                     m_programChecker = true;
@@ -477,12 +477,12 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                         {
                             cell.EditingCellFormattedValue = true;
                             PilotPoint.UsedInOpt = true;
-                            IPestParameter selectedoObject = (IPestParameter)this.chkListBoxParameters.SelectedItem;
-                            if (selectedoObject != null)
+                            IPestParameter selectedObject = (IPestParameter)this.chkListBoxParameters.SelectedItem;
+                            if (selectedObject != null)
                             {
-                                if (!selectedoObject.IsForPEST)
+                                if (!selectedObject.IsForPEST)
                                 {
-                                    selectedoObject.IsForPEST = true;
+                                    selectedObject.IsForPEST = true;
                                     m_programChecker = true;
                                     chkListBoxParameters.SetItemChecked(chkListBoxParameters.SelectedIndex, true);
                                     m_programChecker = false;
@@ -523,12 +523,12 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                             }
                             if (!usedInOpt)
                             {
-                                IPestParameter selectedoObject = (IPestParameter)this.chkListBoxParameters.SelectedItem;
-                                if (selectedoObject != null)
+                                IPestParameter selectedObject = (IPestParameter)this.chkListBoxParameters.SelectedItem;
+                                if (selectedObject != null)
                                 {
-                                    if (selectedoObject.IsForPEST)
+                                    if (selectedObject.IsForPEST)
                                     {
-                                        selectedoObject.IsForPEST = false;
+                                        selectedObject.IsForPEST = false;
                                         m_programChecker = true;
                                         chkListBoxParameters.SetItemCheckState(chkListBoxParameters.SelectedIndex, CheckState.Unchecked);
                                         m_programChecker = false;
