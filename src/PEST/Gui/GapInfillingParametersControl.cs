@@ -392,7 +392,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
         #region Gap infilling
         private bool GeneratePilotPoint()
         {
-            double threshold = 0;
+            double threshold;
             try
             {
                // An empty or non-numeric entry throws FormatException. Zero or a negative number
