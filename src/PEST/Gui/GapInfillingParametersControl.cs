@@ -354,14 +354,14 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Gui
                     pp.Caption = item.Caption + "_" + (string)m_settings["MethodCaption"];
                     // The default range is 1e-12 to 100000. For types "ss" and "sy" it becomes 0
                     // to 1. The range is passed with NotUseRange.
-                    double rangseMin = 0.000000000001;
-                    double rangseMax = 100000;
+                    double rangeMin = 0.000000000001;
+                    double rangeMax = 100000;
                     if (m_pestParameter.ParamType.Equals("ss") || m_pestParameter.ParamType.Equals("sy"))
                     {
-                        rangseMin = 0;
-                        rangseMax = 1;
+                        rangeMin = 0;
+                        rangeMax = 1;
                     }
-                    pp.AddParameter(m_pestParameter.ParamType, PestRangeMethod.NotUseRange, rangseMin, rangseMax);
+                    pp.AddParameter(m_pestParameter.ParamType, PestRangeMethod.NotUseRange, rangeMin, rangeMax);
                     pp.Add(pps);
                     pp.InitializeSettings();
                     generated.Add(pp);
