@@ -204,7 +204,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                     var objInModel = viewer is IModel ? ((IModel) viewer).GetObjectById(m_id) : null;
                     if (objInModel != null)
                     {
-                        viewer.PrepareStyleSettings((object) this);
+                        viewer.PrepareStyleSettings(this);
                     }
                 }
             }
