@@ -108,7 +108,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             var pageGeneralStatistics = (PageGeneralStatistics)objSettings.Pages[StringKey.Path_GeneralStatistics];
             if (pageGeneralStatistics != null) pageGeneralStatistics.GeneralInfoPage.panel2.Visible = false;
 
-            var pageGeneralDetails = (PageGeneralDetails)objSettings.Pages[StringKey.Path_General_Details];
             var pageGeneralStatisticsGeneral = (PageGeneralStatisticsGeneral)objSettings.Pages[StringKey.Path_GeneralStatisticsGeneral];
             if (pageGeneralStatisticsGeneral != null) pageGeneralStatisticsGeneral.panel2.Visible = false;
         }

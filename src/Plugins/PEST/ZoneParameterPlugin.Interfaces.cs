@@ -272,7 +272,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		/// </summary>
 		public void Command( IEvent eventArg )
 		{
-			var type = eventArg.Type;
             DoCommand( eventArg);
             
 		}
@@ -468,7 +467,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 			if (viewType == ViewType.DataSetViewer.ToString())
 			{
                 objectSettings.GetExternalSettings(viewId);
-			    var viewTypeValue = (ViewType) Enum.Parse(typeof (ViewType), viewType);
 			}
 		}
 		#endregion

@@ -513,7 +513,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		[Transactional(TransactionalTypes.TransactionScope)]
 		protected override void DataPortal_Insert()
 		{
-		    IUnityContainer container = Container.ProjectContainer;
             // Insert and update share this path, so persistence decides between a new record and
             // an overwrite.
             Persistence.Instance.DoInsertUpdate("", this, null);
