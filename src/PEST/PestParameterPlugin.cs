@@ -184,7 +184,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         public List<IPilotPoint> PilotPoints()
         {
             // When the CM cannot be found, only the generated points are returned.
-            List<IPilotPoint> ppps = null;
+            List<IPilotPoint> ppps;
             if (m_plgManager == null)
                 m_plgManager = Container.GetService<IPluginManager>();
 
