@@ -65,11 +65,11 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                         // CM receives the new pilot points.
                         for (int i = 0; i < parentModel.Count; i++)
                         {
-                            object objectByIndex = parentModel.GetObjectByIndex(i);
+                            object child = parentModel.GetObjectByIndex(i);
 
-                            if (objectByIndex is IPestOptimizationModel)
+                            if (child is IPestOptimizationModel)
                             {
-                                optModel = (IPestOptimizationModel)objectByIndex;
+                                optModel = (IPestOptimizationModel)child;
                                 break;
                             }
                         }
