@@ -53,10 +53,10 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 // is nothing to derive.
                 if (((bool)settings[PpGenerationWizardSettingsStrings.MidPoint]) || ((bool)settings[PpGenerationWizardSettingsStrings.CenterPoint]))
                 {
-                    IPestParameter pestParams = Container.GetService<IPluginManager>().GetObjectById((Guid)settings[PpGenerationWizardSettingsStrings.PestParam]) as IPestParameter;
+                    IPestParameter pestParameter = Container.GetService<IPluginManager>().GetObjectById((Guid)settings[PpGenerationWizardSettingsStrings.PestParam]) as IPestParameter;
 
                     IModel ppModel = null;
-                    IPlugin plugin = Container.GetService<IPluginManager>().GetObjectById(pestParams.ParentCM) as IPlugin;
+                    IPlugin plugin = Container.GetService<IPluginManager>().GetObjectById(pestParameter.ParentCM) as IPlugin;
                     IPestOptimizationModel optModel = null;
                     if (plugin != null)
                     {
@@ -116,7 +116,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                             IPoints derivedPoints = triangulationCreator.Create();
                             PilotPointPlugin ppObj = new PilotPointPlugin();
 
-                            ((IIdentifiable)ppObj).Caption = ((IIdentifiable)pestParams).Description + "_" + zone.Caption + "_" + AquaModResourceManager.Instance().GetString("TriangulationGenerated");
+                            ((IIdentifiable)ppObj).Caption = ((IIdentifiable)pestParameter).Description + "_" + zone.Caption + "_" + AquaModResourceManager.Instance().GetString("TriangulationGenerated");
 
                                 // Default bounds for non-storage parameters run from 1e-12 to 1e5,
                                 // keeping the lower bound above zero.
@@ -125,13 +125,13 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 
                                 // Specific storage and specific yield are fractions, so their
                                 // bounds are narrowed to 0 through 1.
-                                if (pestParams.ParamType.Equals("ss") || pestParams.ParamType.Equals("sy"))
+                                if (pestParameter.ParamType.Equals("ss") || pestParameter.ParamType.Equals("sy"))
                                 {
                                     minValue = 0d;
                                     maxValue = 1d;
                                 }
 
-                                ppObj.AddParameter(pestParams.ParamType, PestRangeMethod.ManuallySpecified, minValue, maxValue);
+                                ppObj.AddParameter(pestParameter.ParamType, PestRangeMethod.ManuallySpecified, minValue, maxValue);
 
 
                             // Points are added before settings are initialized and before the
