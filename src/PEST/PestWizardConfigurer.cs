@@ -35,10 +35,10 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             {
                 Guid id = (Guid)event_arg.GetAttribute(Event_Attr_List.PARAMETER_ID);
 
-                IModel parameterManager = Container.GetService<IPluginManager>();
+                IModel pluginManager = Container.GetService<IPluginManager>();
                 // The cast throws if the id resolves to an object that is not a
                 // PestParameterPlugin.
-                m_pestParameter = (PestParameterPlugin)parameterManager.GetObjectById(id);
+                m_pestParameter = (PestParameterPlugin)pluginManager.GetObjectById(id);
             }
             else
             {
