@@ -1161,14 +1161,14 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             SortedList<string, ColorTemplate> colorTemplates = ServiceManager.Services.Get<RenderService>().ColorTemplates;
 
             // ajust this for stretched color templates
-            int totalClasses = colorTemplates[((object)colors[StringKey.Category]).ToString()].NumberOfClass;
+            int totalClasses = colorTemplates[colors[StringKey.Category].ToString()].NumberOfClass;
             colors[StringKey.NumOfClass] = totalClasses;
 
             Color[] colorTable = new Color[totalClasses];
             float[] positions = new float[totalClasses];
             // The positions array allocated above is replaced by the out parameter. Only the
             // colour table is kept.
-            colorTemplates[((object)colors[StringKey.Category]).ToString()].InterpolateColors(ref positions, ref colorTable, (int)(colors[StringKey.NumOfClass]));
+            colorTemplates[colors[StringKey.Category].ToString()].InterpolateColors(ref positions, ref colorTable, (int)(colors[StringKey.NumOfClass]));
 
             colors[StringKey.ColorTable] = colorTable;
 
@@ -1183,14 +1183,14 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             s4v.Properties.Add(new PropertySpec(cg.Path, cg.GetType(), "Style", "Legend"));
 
             cg[StringKey.Color] = Color.White;
-            cg[StringKey.Size] = (int)12;
+            cg[StringKey.Size] = 12;
             cg[StringKey.FontColor] = Color.White;
-            cg[StringKey.FontSize] = (int)10;
-            cg[StringKey.X] = (int)5;
-            cg[StringKey.Y] = (int)5;
+            cg[StringKey.FontSize] = 10;
+            cg[StringKey.X] = 5;
+            cg[StringKey.Y] = 5;
 
-            cg[StringKey.NumOfClass] = (int)8;
-            cg[StringKey.NumOfDecimal] = (int)2;
+            cg[StringKey.NumOfClass] = 8;
+            cg[StringKey.NumOfDecimal] = 2;
 
             s4v[cg.Path] = cg;
         }
@@ -1204,33 +1204,33 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 
             isolines[StringKey.ShowAllOption] = false;
             isolines[StringKey.ColorOption] = ColorOption.FixedColor;
-            isolines[StringKey.Transparency] = (int)0;
+            isolines[StringKey.Transparency] = 0;
             isolines[StringKey.Color] = Color.Wheat;
             isolines[StringKey.ShowActiveZone] = false;
             isolines[StringKey.ShowInCutaway] = false;
 
             isolines[StringKey.UseVirtualGrid] = true;
-            isolines[StringKey.NumberOfContour] = (int)8;
+            isolines[StringKey.NumberOfContour] = 8;
             isolines[StringKey.StartValue] = (double)0;
             isolines[StringKey.AttributeName] = "";
             isolines[StringKey.Interval] = (double)0;
             isolines[StringKey.SliceOption] = SliceOption.OrthogonalZ;
-            isolines[StringKey.SliceNumber] = (int)0;
+            isolines[StringKey.SliceNumber] = 0;
 
 
             isolines[StringKey.Polylines] = Guid.Empty;
             isolines[StringKey.PolylinesName] = "";
 
 
-            isolines[StringKey.LineWidth] = (int)1;
+            isolines[StringKey.LineWidth] = 1;
             isolines[StringKey.LineTypeOption] = LineSymbol.Solid;
             isolines[StringKey.Interval] = (double)0; // no used
             isolines[StringKey.UseNumberOfContours] = true;
-            isolines[StringKey.NumOfDecimal] = (int)2;
+            isolines[StringKey.NumOfDecimal] = 2;
 
             isolines[StringKey.ShowLabelOption] = true;
 
-            isolines[StringKey.FontSize] = (int)14;
+            isolines[StringKey.FontSize] = 14;
             isolines[StringKey.FontColor] = Color.White;
 
             isolines[StringKey.UpperCutoffsLevel] = (double)0;
