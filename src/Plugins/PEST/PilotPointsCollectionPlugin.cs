@@ -1050,10 +1050,10 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             s4i[StringKey.AttributeName] = "";
             s4i[StringKey.Interval] = 0.0;
             s4i[StringKey.SliceOption] = SliceOption.AllSlice;
-            s4i[StringKey.SliceNumber] = (int)0;
+            s4i[StringKey.SliceNumber] = 0;
             s4i[StringKey.Polylines] = Guid.Empty;
             s4i[StringKey.PolylinesName] = "";
-            s4i[StringKey.LineWidth] = (int)1;
+            s4i[StringKey.LineWidth] = 1;
             s4i[StringKey.LineTypeOption] = LineSymbol.DashLine;
             s4i[StringKey.Interval] = 0.0;
             s4i[StringKey.UseNumberOfContours] = true;
