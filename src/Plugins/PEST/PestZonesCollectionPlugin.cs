@@ -931,8 +931,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             {
                 ExternalSettings es = objectSettings.GetExternalSettings(viewId);
 
-                ViewType t = (ViewType)Enum.Parse(typeof(ViewType), viewType);
-
             }
             else if (viewType == ViewType.Planar.ToString())
             {
@@ -1062,7 +1060,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             {
                 generalstatistics.GeneralInfoPage.panel2.Visible = false;
             }
-            PageGeneralDetails details = (PageGeneralDetails)objSettings.Pages[StringKey.Path_General_Details];
             PageGeneralStatisticsGeneral generalstatisticsgeneral = (PageGeneralStatisticsGeneral)objSettings.Pages[StringKey.Path_GeneralStatisticsGeneral];
             if (generalstatisticsgeneral != null)
             {
