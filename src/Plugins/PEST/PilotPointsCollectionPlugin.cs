@@ -423,7 +423,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         [Csla.Transactional(Csla.TransactionalTypes.TransactionScope)]
         protected override void DataPortal_Insert()
         {
-            IUnityContainer project = Container.ProjectContainer;
             Persistence.Instance.DoInsertUpdate(String.Empty, this, null);
             FieldManager.UpdateChildren(this);
         }
@@ -828,7 +827,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             if (viewType == ViewType.MapView.ToString())
             {
                 ExternalSettings es = objectSettings.GetExternalSettings(viewId);
-                ViewType type = (ViewType)Enum.Parse(typeof(ViewType), viewType);
             }
         }
         #endregion IStyleSettings members
@@ -921,8 +919,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             var statis = objSettings.Pages[StringKey.Path_GeneralStatistics] as PageGeneralStatistics;
             if (statis != null)
                 statis.GeneralInfoPage.panel2.Visible = false;
-
-            var details = objSettings.Pages[StringKey.Path_General_Details] as PageGeneralDetails;
 
             var statisticsGeneral = objSettings.Pages[StringKey.Path_GeneralStatisticsGeneral] as PageGeneralStatisticsGeneral;
             if (statisticsGeneral != null)
@@ -1274,7 +1270,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         /// </summary>
         public void ClearCollection()
         {
-            IPluginManager manager = Container.GetService<IPluginManager>();
             // Every held plugin is deleted before the id list is cleared.
             foreach (Guid id in m_idList)
             {
