@@ -366,11 +366,11 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         /// <returns>A reference to the created <see cref="PestZonesCollectionPlugin"/> collection.</returns>
         public static PestZonesCollectionPlugin NewPestZonesCollectionPlugin()
         {
-            PestZonesCollectionPlugin PestZonesCollectionPlugin = DataPortal.Create<PestZonesCollectionPlugin>();
-            PestZonesCollectionPlugin.Name = "PestZonesCollection";
-            PestZonesCollectionPlugin.Caption = "PestZonesCollection";
-            PestZonesCollectionPlugin.Description = "PestZonesCollection";
-            return PestZonesCollectionPlugin;
+            PestZonesCollectionPlugin pestZonesCollection = DataPortal.Create<PestZonesCollectionPlugin>();
+            pestZonesCollection.Name = "PestZonesCollection";
+            pestZonesCollection.Caption = "PestZonesCollection";
+            pestZonesCollection.Description = "PestZonesCollection";
+            return pestZonesCollection;
         }
 
         /// <summary>
@@ -499,18 +499,18 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 // instantiating the object normally afterwards but discard the populated one if an object was
                 // already cached.
                 //
-                object pzpanother = ObjectsCache.Instance().GetObjectById(criteria.Value);
+                object cachedObject = ObjectsCache.Instance().GetObjectById(criteria.Value);
                 // When the cache already holds an object with this id, its fields are copied into
                 // this instance and the method returns early. In that case the action list,
                 // ownership and cache registration below are skipped.
-                if (pzpanother != null)
+                if (cachedObject != null)
                 {
-                    Persistence.Instance.ObjectFieldsCopy(pzpanother, this);
+                    Persistence.Instance.ObjectFieldsCopy(cachedObject, this);
                     return;
                 }
 
                 // pass everything off to the persitence layer to fetch the state from persistent storage
-                Persistence.Instance.DataPortal_Fetch(criteria.Value, this, ref pzpanother);
+                Persistence.Instance.DataPortal_Fetch(criteria.Value, this, ref cachedObject);
                 // The action list is a non-serialized field, so after fields are restored from
                 // storage it has to be rebuilt.
                 MakeActionList();
