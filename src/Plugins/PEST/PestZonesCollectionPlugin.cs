@@ -111,7 +111,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 
         #endregion
 
-        #region NonSerialized part2
+        #region NonSerialized
 
         [NonSerialized()]
         IPluginManager m_pluginManager;
