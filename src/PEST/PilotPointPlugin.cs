@@ -102,9 +102,6 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 		/// </summary>
 		static PilotPointPlugin()
 		{
-			System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
-			string[] names = assembly.GetManifestResourceNames();
-
 			using (StreamReader sr = new StreamReader(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("Velroren.Welnenex.AquaMod.Business.PEST.Manifests.PilotPointPlugin.mft")))
 			{
 				Guard.ArgumentNotNull(sr.BaseStream, "sr.BaseStream");
@@ -652,7 +649,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 			// Any key other than the point data or schema keys returns null.
 			if (key.Equals("Point"))
 			{
-				Guid[] ids = null;
+				Guid[] ids;
 				double[] x, y, z;
 				int[] t, part;
 
@@ -1060,7 +1057,6 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 				paramZone = par.ParZone;
 				parameterName = par.ParNme;
 
-				Tuple<string, int> pilotPointKey = new Tuple<string, int>(paramType, paramZone);
 				factoryPilotPointDictionary(paramType, paramZone, parameterName, typeZonePilotpointDictionary);
 			}
 
