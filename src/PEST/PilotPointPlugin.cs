@@ -962,12 +962,12 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 			var pilotpointtemplate = new StreamWriter((Stream)context["PilotPointTemplateFile"]);
 
 			int indexPointParameter = 0;
-			foreach(var product in points)
+			foreach(var point in points)
 			{
 				#region Use zone value for getting hard point values
 				// The zone is looked up per point so the used-flag, value, bounds and hard-point
 				// option can all be chosen per zone.
-				int zone = getZoneId(product.x, product.y, product.z, product.layer);
+				int zone = getZoneId(point.x, point.y, point.z, point.layer);
 				// The index still advances for skipped points, so indexPointParameter always
 				// equals the point's position in m_points, not the count of parameters written.
 				if (!getPilotPointUsedFlag(this.m_id, paramType, zone, indexPointParameter))
@@ -1008,20 +1008,20 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 				}
 
 				// 2. Update the picked point data as well
-				string parameterTemplateRow = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} {3}", parameter.ParNme, product.x, product.y, zone); 
+				string parameterRow = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} {3}", parameter.ParNme, point.x, point.y, zone); 
 				string parameterValueStr = parameter.ParVal.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				int parameterTemplateLength = 13;
 				// The template field spans 13 characters between the two '#' markers. For example,
 				// "kx1" (3 characters) gives "#kx1" followed by 10 spaces and then "#", 15
 				// characters in total. A name longer than 13 characters makes the space count
 				// negative, and the string constructor throws.
-				string parameterValueRow = "#" + parameter.ParNme + new string(' ', parameterTemplateLength - parameter.ParNme.Length) + "#";
+				string parameterTemplateField = "#" + parameter.ParNme + new string(' ', parameterTemplateLength - parameter.ParNme.Length) + "#";
 				
 				// The coordinate file and the template file get identical leading columns (name,
 				// x, y, zone). They differ only in the last column: the value in one, the marker
 				// field in the other.
-				pilotpointvalue.WriteLine("{0} {1}", parameterTemplateRow, parameterValueStr);
-				pilotpointtemplate.WriteLine("{0} {1}", parameterTemplateRow, parameterValueRow);
+				pilotpointvalue.WriteLine("{0} {1}", parameterRow, parameterValueStr);
+				pilotpointtemplate.WriteLine("{0} {1}", parameterRow, parameterTemplateField);
 
 				indexPointParameter++;
 			}
@@ -1057,7 +1057,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 				paramZone = par.ParZone;
 				parameterName = par.ParNme;
 
-				factoryPilotPointDictionary(paramType, paramZone, parameterName, typeZonePilotpointDictionary);
+				AddToPilotPointDictionary(paramType, paramZone, parameterName, typeZonePilotpointDictionary);
 			}
 
 			foreach(Velroren.Welnenex.Aqualego.Business.DomainModel.Pest.Parameter par in parameters)
@@ -1115,7 +1115,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 		/// positional pairing depends on. Removing and re-adding the key reuses the same list
 		/// object.
 		/// </summary>
-		private static void  factoryPilotPointDictionary(string paramType, int paramZone, string paramName, Dictionary<Tuple<string, int>, List<string>> paramTypeZonePilotPointsDictionary)
+		private static void  AddToPilotPointDictionary(string paramType, int paramZone, string paramName, Dictionary<Tuple<string, int>, List<string>> paramTypeZonePilotPointsDictionary)
 		{
 			Tuple<string, int> pilotPointKey = new Tuple<string, int>(paramType, paramZone);
 			List<string> pilotPointsList = new List<string>();
