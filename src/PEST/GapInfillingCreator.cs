@@ -506,10 +506,10 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 // gaps yields null just like a failure.
                 if (listData.Count > 0)
                 {
-                    PilotPointPlugin plugin1 = new PilotPointPlugin { Id = Guid.NewGuid(), Caption = m_propertyZone.Caption + AquaModResourceManager.Instance().GetString("GapInfillingGenerated") };
-                    plugin1.InitializeSettings();
-                    plugin1.Add(listData);
-                    return plugin1;
+                    PilotPointPlugin pilotPointPlugin = new PilotPointPlugin { Id = Guid.NewGuid(), Caption = m_propertyZone.Caption + AquaModResourceManager.Instance().GetString("GapInfillingGenerated") };
+                    pilotPointPlugin.InitializeSettings();
+                    pilotPointPlugin.Add(listData);
+                    return pilotPointPlugin;
                 }
              }
             catch (Exception ex)
