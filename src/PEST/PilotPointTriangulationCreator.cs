@@ -281,13 +281,13 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
    
     private IPoints CreateNewPoints()
     {
-      string file1 = m_path + m_fileName + ".1.node";
-      string file2 = m_path + m_fileName + ".1.ele";
+      string nodeFile = m_path + m_fileName + ".1.node";
+      string elementFile = m_path + m_fileName + ".1.ele";
       PointsDataPlugin points = new PointsDataPlugin();
       try
       {
         int idxMin = 1;
-        using (StreamReader nodeReader = new StreamReader(file1))
+        using (StreamReader nodeReader = new StreamReader(nodeFile))
         {
           // The first number on the header line is the node count; the other header fields are
           // ignored.
@@ -314,10 +314,10 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         m_polyTriangles = new PolygonDataPlugin();
         m_polyTriangles.Caption = "Generated triangles";
         PolygonData polygonRaw = new PolygonData();
-        using (StreamReader elementReader = new StreamReader(file2))
+        using (StreamReader elementReader = new StreamReader(elementFile))
         {
-          string[] test = elementReader.ReadLine().Split(new char[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-          int numT = Convert.ToInt32(test[0]);
+          string[] header = elementReader.ReadLine().Split(new char[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+          int numT = Convert.ToInt32(header[0]);
           for (int i = 0; i < numT; i++)
           {
             string[] line = elementReader.ReadLine().Split(new char[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -450,13 +450,13 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
       ISurface GetTopSurface(PropertyZonePlugin propertyZonePlugin)
       {
           ISurface topSurface = null;
-          IPluginManager m_plgManager;
+          IPluginManager pluginManager;
           
-          m_plgManager = Portal.Infrastructure.Interface.Container.GetService<IPluginManager>();
+          pluginManager = Portal.Infrastructure.Interface.Container.GetService<IPluginManager>();
           IList<Guid> zones = propertyZonePlugin.StructZones;
           for (int k = 0; k < zones.Count; k++)
           {
-              StructuralZonePlugin structZone = (StructuralZonePlugin)m_plgManager.GetObjectById(zones[k]);
+              StructuralZonePlugin structZone = (StructuralZonePlugin)pluginManager.GetObjectById(zones[k]);
               
               if(topSurface == null){
                   topSurface = structZone.TopSurface;
@@ -493,13 +493,13 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
       ISurface GetBottomSurface(PropertyZonePlugin propertyZonePlugin)
       {
           ISurface bottomSurface = null;
-          IPluginManager m_plgManager;
+          IPluginManager pluginManager;
 
-          m_plgManager = Portal.Infrastructure.Interface.Container.GetService<IPluginManager>();
+          pluginManager = Portal.Infrastructure.Interface.Container.GetService<IPluginManager>();
           IList<Guid> zones = propertyZonePlugin.StructZones;
           for (int k = 0; k < zones.Count; k++)
           {
-              StructuralZonePlugin structZone = (StructuralZonePlugin)m_plgManager.GetObjectById(zones[k]);
+              StructuralZonePlugin structZone = (StructuralZonePlugin)pluginManager.GetObjectById(zones[k]);
 
               if (bottomSurface == null)
               {
