@@ -663,7 +663,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         }
         if (pilotPoints != null)
         {
-          PilotPointPlugin pp = null;
+          PilotPointPlugin pp;
           // Either a new set is created with the collected ranges, or the points are appended to
           // an existing set.
           if ((bool)settings["CreateNew"])
