@@ -1044,7 +1044,6 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 			Dictionary<Tuple<string, int>, List<string>> typeZonePilotpointDictionary = (Dictionary<Tuple<string, int>, List<string>>)context["TypeZonePilotPointDictionary"];
 
 			var parameters = pcf.C_Parameters.Parameters;
-			List<string> pilotPointsList = new List<string>();
 
 			string paramType = "";
 			string parameterName = "";
