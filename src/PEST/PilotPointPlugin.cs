@@ -102,9 +102,6 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 		/// </summary>
 		static PilotPointPlugin()
 		{
-			System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
-			string[] names = assembly.GetManifestResourceNames();
-
 			using (StreamReader sr = new StreamReader(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("Velroren.Welnenex.AquaMod.Business.PEST.Manifests.PilotPointPlugin.mft")))
 			{
 				Guard.ArgumentNotNull(sr.BaseStream, "sr.BaseStream");
@@ -652,7 +649,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 			// Any key other than the point data or schema keys returns null.
 			if (key.Equals("Point"))
 			{
-				Guid[] ids = null;
+				Guid[] ids;
 				double[] x, y, z;
 				int[] t, part;
 
@@ -965,12 +962,12 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 			var pilotpointtemplate = new StreamWriter((Stream)context["PilotPointTemplateFile"]);
 
 			int indexPointParameter = 0;
-			foreach(var product in points)
+			foreach(var point in points)
 			{
 				#region Use zone value for getting hard point values
 				// The zone is looked up per point so the used-flag, value, bounds and hard-point
 				// option can all be chosen per zone.
-				int zone = getZoneId(product.x, product.y, product.z, product.layer);
+				int zone = getZoneId(point.x, point.y, point.z, point.layer);
 				// The index still advances for skipped points, so indexPointParameter always
 				// equals the point's position in m_points, not the count of parameters written.
 				if (!getPilotPointUsedFlag(this.m_id, paramType, zone, indexPointParameter))
@@ -1011,20 +1008,20 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 				}
 
 				// 2. Update the picked point data as well
-				string parameterTemplateRow = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} {3}", parameter.ParNme, product.x, product.y, zone); 
+				string parameterRow = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} {3}", parameter.ParNme, point.x, point.y, zone); 
 				string parameterValueStr = parameter.ParVal.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				int parameterTemplateLength = 13;
 				// The template field spans 13 characters between the two '#' markers. For example,
 				// "kx1" (3 characters) gives "#kx1" followed by 10 spaces and then "#", 15
 				// characters in total. A name longer than 13 characters makes the space count
 				// negative, and the string constructor throws.
-				string parameterValueRow = "#" + parameter.ParNme + new string(' ', parameterTemplateLength - parameter.ParNme.Length) + "#";
+				string parameterTemplateField = "#" + parameter.ParNme + new string(' ', parameterTemplateLength - parameter.ParNme.Length) + "#";
 				
 				// The coordinate file and the template file get identical leading columns (name,
 				// x, y, zone). They differ only in the last column: the value in one, the marker
 				// field in the other.
-				pilotpointvalue.WriteLine("{0} {1}", parameterTemplateRow, parameterValueStr);
-				pilotpointtemplate.WriteLine("{0} {1}", parameterTemplateRow, parameterValueRow);
+				pilotpointvalue.WriteLine("{0} {1}", parameterRow, parameterValueStr);
+				pilotpointtemplate.WriteLine("{0} {1}", parameterRow, parameterTemplateField);
 
 				indexPointParameter++;
 			}
@@ -1047,7 +1044,6 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 			Dictionary<Tuple<string, int>, List<string>> typeZonePilotpointDictionary = (Dictionary<Tuple<string, int>, List<string>>)context["TypeZonePilotPointDictionary"];
 
 			var parameters = pcf.C_Parameters.Parameters;
-			List<string> pilotPointsList = new List<string>();
 
 			string paramType = "";
 			string parameterName = "";
@@ -1060,8 +1056,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 				paramZone = par.ParZone;
 				parameterName = par.ParNme;
 
-				Tuple<string, int> pilotPointKey = new Tuple<string, int>(paramType, paramZone);
-				factoryPilotPointDictionary(paramType, paramZone, parameterName, typeZonePilotpointDictionary);
+				AddToPilotPointDictionary(paramType, paramZone, parameterName, typeZonePilotpointDictionary);
 			}
 
 			foreach(Velroren.Welnenex.Aqualego.Business.DomainModel.Pest.Parameter par in parameters)
@@ -1119,7 +1114,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 		/// positional pairing depends on. Removing and re-adding the key reuses the same list
 		/// object.
 		/// </summary>
-		private static void  factoryPilotPointDictionary(string paramType, int paramZone, string paramName, Dictionary<Tuple<string, int>, List<string>> paramTypeZonePilotPointsDictionary)
+		private static void  AddToPilotPointDictionary(string paramType, int paramZone, string paramName, Dictionary<Tuple<string, int>, List<string>> paramTypeZonePilotPointsDictionary)
 		{
 			Tuple<string, int> pilotPointKey = new Tuple<string, int>(paramType, paramZone);
 			List<string> pilotPointsList = new List<string>();
