@@ -412,7 +412,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         [Transactional(TransactionalTypes.TransactionScope)]
         protected override void DataPortal_Insert()
         {
-            IUnityContainer container = Container.ProjectContainer;
             Persistence.Instance.DoInsertUpdate(string.Empty, this, null);
 
             // flush all updated/new child objects
@@ -614,7 +613,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         #region IListener Members
         public void Command(IEvent eventArg)
         {
-            Event_Type type = eventArg.Type;
             DoCommand(eventArg);
         }
         #endregion
@@ -818,8 +816,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             if (viewType == ViewType.GraphicsViewer.ToString())
             {
                 ExternalSettings es = objectSettings.GetExternalSettings(viewId);
-                ViewType vt = (ViewType)Enum.Parse(typeof(ViewType), viewType);
-
             }
         }
 
@@ -910,8 +906,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             {
                 pgs.GeneralInfoPage.panel2.Visible = false;
             }
-            PageGeneralDetails pagePageGeneralDetails =
-                (PageGeneralDetails)objSettings.Pages[StringKey.Path_General_Details];
             PageGeneralStatisticsGeneral pageGeneralStatistics =
                                                                        (PageGeneralStatisticsGeneral)objSettings.Pages[StringKey.Path_GeneralStatisticsGeneral];
             if (pageGeneralStatistics != null)
@@ -1124,7 +1118,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 
         public void ClearCollection()
         {
-            IPluginManager pm = Container.GetService<IPluginManager>();
             // The loop runs from the last index down, so removing an item does not shift the
             // indexes that are still to be visited. Each item is expected to wrap an
             // ObservationsDataPlugin.
