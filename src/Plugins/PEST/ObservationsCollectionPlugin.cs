@@ -511,7 +511,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 // Any failure while restoring fields, including a missing Get method or a failed
                 // fetch, is rethrown as one InvalidConfiguration error that wraps the original
                 // exception.
-                throw new InternalException((Enum)InternalException.Errors.InvalidConfiguration, "Error on instantiating and serializing ObservationsCollectionPlugin", ex);
+                throw new InternalException(InternalException.Errors.InvalidConfiguration, "Error on instantiating and serializing ObservationsCollectionPlugin", ex);
             }
             // The action list and the schema getter are NonSerialized, so they are built again
             // here as the private constructor builds them.
