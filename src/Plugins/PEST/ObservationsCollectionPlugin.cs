@@ -390,16 +390,16 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             // lookup.
             using (Container.ProjectContainer.Resolve<IPersistence>().InStream(criteria.Value))
             {
-                object promizedObject = ObjectsCache.Instance().GetObjectById(criteria.Value);
+                object cachedObject = ObjectsCache.Instance().GetObjectById(criteria.Value);
                 // If the object is already cached, its fields are copied into this instance and
                 // the fetch stops early. The action list, ownership and cache registration are
                 // then left exactly as the copy made them.
-                if (promizedObject != null)
+                if (cachedObject != null)
                 {
-                    Persistence.Instance.ObjectFieldsCopy(promizedObject, this);
+                    Persistence.Instance.ObjectFieldsCopy(cachedObject, this);
                     return;
                 }
-                Persistence.Instance.DataPortal_Fetch(criteria.Value, this, ref promizedObject);
+                Persistence.Instance.DataPortal_Fetch(criteria.Value, this, ref cachedObject);
                 // The action list is rebuilt because the one copied from the object read binds its
                 // handlers to that object.
                 MakeActionList();
@@ -624,10 +624,10 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         /// </summary>
         private bool HasChild(object parent, Guid childId)
         {
-            IPluginContainer pluginContainerChild = parent as IPluginContainer;
-            if (pluginContainerChild != null)
+            IPluginContainer parentContainer = parent as IPluginContainer;
+            if (parentContainer != null)
             {
-                foreach (Guid objectId in pluginContainerChild)
+                foreach (Guid objectId in parentContainer)
                 {
                     if (objectId == childId)
                     {
@@ -971,29 +971,29 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 
         private void InitColorSettings(ObjectSettings objectSettings, PropertyTable s4v, string path)
         {
-            SettingsColor colorSettign = new SettingsColor();
+            SettingsColor colorSettings = new SettingsColor();
             // The color settings' own path is prefixed with the given path. With "/Style", for
             // example, the key becomes "/Style" followed by the settings' default path.
-            colorSettign.Path = path + colorSettign.Path;
-            s4v.Properties.Add(new PropertySpec(colorSettign.Path, colorSettign.GetType(), "Style", "Color"));
+            colorSettings.Path = path + colorSettings.Path;
+            s4v.Properties.Add(new PropertySpec(colorSettings.Path, colorSettings.GetType(), "Style", "Color"));
 
-            colorSettign[StringKey.Attribute] = 0;
-            colorSettign[StringKey.Category] = "Elevation";
-            colorSettign[StringKey.GlobalTemplate] = false;
-            colorSettign[StringKey.Stretched] = true;
-            colorSettign[StringKey.NumOfClass] = 7;
+            colorSettings[StringKey.Attribute] = 0;
+            colorSettings[StringKey.Category] = "Elevation";
+            colorSettings[StringKey.GlobalTemplate] = false;
+            colorSettings[StringKey.Stretched] = true;
+            colorSettings[StringKey.NumOfClass] = 7;
 
             SortedList<string, ColorTemplate> colorTable = ServiceManager.Services.Get<RenderService>().ColorTemplates;
             // The class count comes from the Elevation color template, and it replaces the 7 set
             // above. If the template has 10 classes, for example, then 10 colors and 10
             // breakpoints are interpolated.
-            int numberOfClass = colorTable[colorSettign[StringKey.Category].ToString()].NumberOfClass;
-            colorSettign[StringKey.NumOfClass] = numberOfClass;
+            int numberOfClass = colorTable[colorSettings[StringKey.Category].ToString()].NumberOfClass;
+            colorSettings[StringKey.NumOfClass] = numberOfClass;
             Color[] colorArray = new Color[numberOfClass];
             float[] ds = new float[numberOfClass];
-            colorTable[colorSettign[StringKey.Category].ToString()].InterpolateColors(ref ds, ref colorArray, (int)colorSettign[StringKey.NumOfClass]);
-            colorSettign[StringKey.ColorTable] = colorArray;
-            s4v[colorSettign.Path] = colorSettign;
+            colorTable[colorSettings[StringKey.Category].ToString()].InterpolateColors(ref ds, ref colorArray, (int)colorSettings[StringKey.NumOfClass]);
+            colorSettings[StringKey.ColorTable] = colorArray;
+            s4v[colorSettings.Path] = colorSettings;
         }
 
         private void InitColorLegendSettings(ObjectSettings objectSettings, PropertyTable s4v, string path)
