@@ -101,7 +101,6 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 
         protected override object GetClone()
         {
-            IUnityContainer PEContainer = (IUnityContainer)System.Runtime.Remoting.Messaging.CallContext.GetData("ContextContainer");
             ObservationsDataPlugin dataPlug = base.GetClone() as ObservationsDataPlugin;
             // A clone gets a new id and fresh action list, geometry updater and settings. These
             // fields are rebuilt instead of copied because they are not serialized, and the
@@ -257,7 +256,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 
         public object GetObservationPointById(Guid id)
         {
-            object obsolate = null;
+            object obsolate;
             try
             {
                 obsolate = m_obsPtCollection[id];
@@ -991,7 +990,6 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             }
             else if (key.Contains("Point/XY"))
             {
-                List<Guid> guids = new List<Guid>();
                 List<double> xs = new List<double>();
                 List<double> ys = new List<double>();
                 List<double> zs = new List<double>();
@@ -1069,7 +1067,6 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             }
             else if (key.Contains("Point/XZ"))
             {
-                List<Guid> guids = new List<Guid>();
                 List<double> xs = new List<double>();
                 List<double> zs = new List<double>();
                 List<Guid> pid = new List<Guid>();
@@ -1120,7 +1117,6 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             }
             else if (key.Contains("Point/YZ"))
             {
-                List<Guid> guids = new List<Guid>();
                 List<double> ys = new List<double>();
                 List<double> zs = new List<double>();
                 List<Guid> pid = new List<Guid>();
@@ -1188,7 +1184,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         public void RemapOnSubgrid(IDataCube subGridPlugin, ICellCenteredGrid subGrid, Func<int, Tuple<int, double>> columnMap, Func<int, Tuple<int, double>> rowMap)
         {
             List<Guid> ptIdToDelete = new List<Guid>();
-            Tuple<int, int, int> lrc = null;
+            Tuple<int, int, int> lrc;
             // The ids to remove are collected first and deleted after the loop, because removing
             // entries while enumerating the dictionary would throw.
             foreach (Guid id in m_obsPtCollection.Keys)
