@@ -83,14 +83,14 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         {
             // The host id for the explorer node comes from the container stored in the call
             // context under "ContextContainer".
-            IUnityContainer PEContainer = (IUnityContainer)CallContext.GetData("ContextContainer");
+            IUnityContainer contextContainer = (IUnityContainer)CallContext.GetData("ContextContainer");
             Guid ObsID = this.Id;
             // Add this object to the object registry.
             ((IModel)Container.GetService<IPluginManager>()).Add(this);
 
             Event @event = new Event(this, Event_Type.MODEL_GROUP_ADD);
             @event.SetAttribute(Event_Attr_List.ID, ObsID);
-            @event.SetAttribute(Event_Attr_List.GROUP_HOST_ID, PEContainer.Resolve<Guid>("InputPluginID"));
+            @event.SetAttribute(Event_Attr_List.GROUP_HOST_ID, contextContainer.Resolve<Guid>("InputPluginID"));
             @event.SetAttribute(Event_Attr_List.NODE_TEXT, "Observation Wells");
             MessageBus.Instance().SendEvent(@event);
         }
@@ -256,16 +256,16 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
 
         public object GetObservationPointById(Guid id)
         {
-            object obsolate;
+            object obsPoint;
             try
             {
-                obsolate = m_obsPtCollection[id];
+                obsPoint = m_obsPtCollection[id];
             }
             catch (KeyNotFoundException)
             {
                 return null;
             }
-            return obsolate;
+            return obsPoint;
         }
 
         public object GetObservationPointByIndex(int index)
@@ -311,9 +311,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         [Action(Action_Type.RENAME, "Rename")]
         public void RenameObservationsData()
         {
-            Event event1 = new Event(this, Event_Type.MODEL_ELEMENT_RENAME_EDIT);
-            event1.SetAttribute(Event_Attr_List.SENDER, this);
-            MessageBus.Instance().SendEvent(event1);
+            Event renameEvent = new Event(this, Event_Type.MODEL_ELEMENT_RENAME_EDIT);
+            renameEvent.SetAttribute(Event_Attr_List.SENDER, this);
+            MessageBus.Instance().SendEvent(renameEvent);
         }
 
         private bool SaveAction()
@@ -350,8 +350,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                     edit.SetAttribute(Event_Attr_List.MODEL_DATA_CUBE, this);
                     // The reload event carries the id of the nearest MODFLOW model ancestor so
                     // that model can pick up the new heads.
-                    Guid wellPluginID = PluginQueries.FindAncestor(Id, PluginType.MODFLOW_MODEL_PLUGIN);
-                    edit.SetAttribute(Event_Attr_List.MODEL_ID, wellPluginID);
+                    Guid modelID = PluginQueries.FindAncestor(Id, PluginType.MODFLOW_MODEL_PLUGIN);
+                    edit.SetAttribute(Event_Attr_List.MODEL_ID, modelID);
                     MessageBus.Instance().SendEvent(edit);
                 }
             }
@@ -409,15 +409,15 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             {
                 string length = "";
                 string time = "";
-                foreach (UnitCategory unitCategory2 in unitCategories)
+                foreach (UnitCategory unitCategory in unitCategories)
                 {
-                    if (unitCategory2.Name.Equals("Length"))
+                    if (unitCategory.Name.Equals("Length"))
                     {
-                        length = "(" + unitCategory2.DefaultUnit.Description + ")";
+                        length = "(" + unitCategory.DefaultUnit.Description + ")";
                     }
-                    if (unitCategory2.Name.Equals("Time"))
+                    if (unitCategory.Name.Equals("Time"))
                     {
-                        time = "(" + unitCategory2.DefaultUnit.Description + ")";
+                        time = "(" + unitCategory.DefaultUnit.Description + ")";
                     }
                 }
                 // The file is recreated with FileMode.Create after any existing copy has been
@@ -460,9 +460,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                             // Times are stored as modified-Julian days relative to the model start
                             // date. An observation 30 days after the start is written as 30.
                             // LoadFromCSV adds the start date back.
-                            double time2 = CalendarConverter.Gregorian2ModifiedJulian(obs.Time);
-                            time2 -= modelStartDate;
-                            items.Add(time2.ToString(CultureInfo.InvariantCulture));
+                            double obsTime = CalendarConverter.Gregorian2ModifiedJulian(obs.Time);
+                            obsTime -= modelStartDate;
+                            items.Add(obsTime.ToString(CultureInfo.InvariantCulture));
                             items.Add(obs.Value.ToString(CultureInfo.InvariantCulture));
                             csvWriter.WriteSeparatedItems(items);
                         }
@@ -514,8 +514,8 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                         Observation newObs = new Observation();
                         newObs.Id = Guid.NewGuid();
                         newObs.Caption = s[3];
-                        double gt2 = Convert.ToDouble(s[6], CultureInfo.InvariantCulture)+modelStartDate;
-                        newObs.Time = CalendarConverter.ModifiedJulian2Gregorian(gt2);
+                        double julianTime = Convert.ToDouble(s[6], CultureInfo.InvariantCulture)+modelStartDate;
+                        newObs.Time = CalendarConverter.ModifiedJulian2Gregorian(julianTime);
                         newObs.Value = Convert.ToDouble(s[7], CultureInfo.InvariantCulture);
                         newPoint.AddObservation(newObs.Id, newObs);
                     }
@@ -1202,11 +1202,11 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             }
         }
 
-        public void RemapOnHRefine(IDataCube subGridPlugin, ICellCenteredGrid subGrid, IGridMapper value3)
+        public void RemapOnHRefine(IDataCube subGridPlugin, ICellCenteredGrid subGrid, IGridMapper gridMapper)
         {
         }
 
-        public void RemapOnVRefine(IDataCube subGridPlugin, ICellCenteredGrid subGrid, IGridMapper value3)
+        public void RemapOnVRefine(IDataCube subGridPlugin, ICellCenteredGrid subGrid, IGridMapper gridMapper)
         {
         }
 
