@@ -1030,9 +1030,9 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                     {
                         ObservationPoint point = (ObservationPoint)GetObservationPointByIndex(i);
 
-                        int Xind = GrtIndex(gridX, point.X);
+                        int Xind = GetCellIndex(gridX, point.X);
                         if (Xind >= grid.Columns || Xind < 0) continue;
-                        int Yind = GrtIndex(gridY, point.Y);
+                        int Yind = GetCellIndex(gridY, point.Y);
                         if (Yind >= grid.Rows || Yind < 0) continue;
 
                         try
@@ -1161,7 +1161,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
             return null;
         }
 
-        private static int GrtIndex(double[] array, double value)
+        private static int GetCellIndex(double[] array, double value)
         {
             // BinarySearch returns the complement of the insertion point when there is no exact
             // match. Undoing the complement and subtracting one gives the cell whose left edge is
