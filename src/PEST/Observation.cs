@@ -133,7 +133,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         /// older streams keep "Head".
         /// </summary>
         [OnDeserializing]
-        void SetCountryRegionDefault(StreamingContext sc)
+        void SetSpeciesDefault(StreamingContext sc)
         {
             if (
                 string.IsNullOrEmpty(m_species)
