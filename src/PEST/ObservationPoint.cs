@@ -84,7 +84,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
         /// </summary>
         public object GetObservationById(Guid id)
         {
-            object obs = null;
+            object obs;
 
             try
             {
