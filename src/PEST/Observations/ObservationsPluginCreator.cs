@@ -20,13 +20,12 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Observations
         public static Guid ToObservationPlugin(IWells wellObject, Guid modelRunId, int updateMethodIndex)
         {
             var apiFacade = Container.GetService<IApiFacade>();
-            var  pluginManager = Container.GetService<IPluginManager>();
             if (wellObject == null)
                 return Guid.Empty;
             List<object> obsDataPlugins = PluginQueries.GetObservationsDataPlugins(modelRunId);
 
             Guid obsDataId = Guid.Empty;
-            string _parakey = "";
+            string _parakey;
 
             // Concentration wells go to the concentration observation group; all others go to the
             // head group.
