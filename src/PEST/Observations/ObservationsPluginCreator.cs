@@ -25,17 +25,17 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Observations
             List<object> obsDataPlugins = PluginQueries.GetObservationsDataPlugins(modelRunId);
 
             Guid obsDataId = Guid.Empty;
-            string _parakey;
+            string obsGroupKey;
 
             // Concentration wells go to the concentration observation group; all others go to the
             // head group.
             if (wellObject.HasConcentrationObservations)
             {
-                _parakey = ApiKeys.cConcentrationObservationsId;
+                obsGroupKey = ApiKeys.cConcentrationObservationsId;
             }
             else
             {
-                _parakey = ApiKeys.cObsrvationWellsId;
+                obsGroupKey = ApiKeys.cObsrvationWellsId;
             }
 
             // The first matching group wins; if none matches, Guid.Empty is sent as the group id.
@@ -71,14 +71,14 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST.Observations
 				{Portal.Infrastructure.Interface.Constants.ApiKeys.numericalGridID, gridId},
 				{Portal.Infrastructure.Interface.Constants.ApiKeys.wellId,((IIdentifiable)wellObject).Id},
 				{Portal.Infrastructure.Interface.Constants.ApiKeys.modelRunId, runId},
-				{_parakey, obsDataId},
+				{obsGroupKey, obsDataId},
                 {Portal.Infrastructure.Interface.Constants.ApiKeys.updateMethodIndex, updateMethodIndex}
 			};
 
             Dictionary<string, object> result = (Dictionary<string, object>)apiFacade.RequestResponse(parameterList);
-            if (result.ContainsKey(_parakey))
+            if (result.ContainsKey(obsGroupKey))
             {
-                return (Guid)result[_parakey];
+                return (Guid)result[obsGroupKey];
             }
             else
             {
