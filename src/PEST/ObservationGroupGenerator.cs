@@ -235,13 +235,13 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                              case ObservationType.Head:
                                 {
                                      string trimmedValue = "Observed Head".Trim();
-                                     string trimmdTime = "Head observation date".Trim();
+                                     string trimmedTime = "Head observation date".Trim();
                                      IWells wells = o as IWells;
                                      if (null != wells)
                                      {
                                          if (wells.HasHeadObservations)
                                          {
-                                             ExtractObservationsFromWell(factory, obsPlugin, wells, trimmedValue, trimmdTime);
+                                             ExtractObservationsFromWell(factory, obsPlugin, wells, trimmedValue, trimmedTime);
                                          }
                                      }
                                      break;
@@ -249,13 +249,13 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                             case ObservationType.Concentration:
                                 {
                                     string trimmedValue = "Concentration".Trim();
-                                    string trimmdTime = "Concentration observation date".Trim();
+                                    string trimmedTime = "Concentration observation date".Trim();
                                     IWells wells = o as IWells;
                                     if (null != wells)
                                     {
                                         if (wells.HasConcentrationObservations)  
                                         {
-                                            ExtractObservationsFromWell(factory, obsPlugin, wells, trimmedValue, trimmdTime);
+                                            ExtractObservationsFromWell(factory, obsPlugin, wells, trimmedValue, trimmedTime);
                                         }
                                     }
                                     break;
