@@ -390,16 +390,16 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             // lookup.
             using (Container.ProjectContainer.Resolve<IPersistence>().InStream(criteria.Value))
             {
-                object promizedObject = ObjectsCache.Instance().GetObjectById(criteria.Value);
+                object cachedObject = ObjectsCache.Instance().GetObjectById(criteria.Value);
                 // If the object is already cached, its fields are copied into this instance and
                 // the fetch stops early. The action list, ownership and cache registration are
                 // then left exactly as the copy made them.
-                if (promizedObject != null)
+                if (cachedObject != null)
                 {
-                    Persistence.Instance.ObjectFieldsCopy(promizedObject, this);
+                    Persistence.Instance.ObjectFieldsCopy(cachedObject, this);
                     return;
                 }
-                Persistence.Instance.DataPortal_Fetch(criteria.Value, this, ref promizedObject);
+                Persistence.Instance.DataPortal_Fetch(criteria.Value, this, ref cachedObject);
                 // The action list is rebuilt because the one copied from the object read binds its
                 // handlers to that object.
                 MakeActionList();
@@ -412,7 +412,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         [Transactional(TransactionalTypes.TransactionScope)]
         protected override void DataPortal_Insert()
         {
-            IUnityContainer container = Container.ProjectContainer;
             Persistence.Instance.DoInsertUpdate(string.Empty, this, null);
 
             // flush all updated/new child objects
@@ -512,7 +511,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 // Any failure while restoring fields, including a missing Get method or a failed
                 // fetch, is rethrown as one InvalidConfiguration error that wraps the original
                 // exception.
-                throw new InternalException((Enum)InternalException.Errors.InvalidConfiguration, "Error on instantiating and serializing ObservationsCollectionPlugin", ex);
+                throw new InternalException(InternalException.Errors.InvalidConfiguration, "Error on instantiating and serializing ObservationsCollectionPlugin", ex);
             }
             // The action list and the schema getter are NonSerialized, so they are built again
             // here as the private constructor builds them.
@@ -614,7 +613,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         #region IListener Members
         public void Command(IEvent eventArg)
         {
-            Event_Type type = eventArg.Type;
             DoCommand(eventArg);
         }
         #endregion
@@ -626,10 +624,10 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         /// </summary>
         private bool HasChild(object parent, Guid childId)
         {
-            IPluginContainer pluginContainerChild = parent as IPluginContainer;
-            if (pluginContainerChild != null)
+            IPluginContainer parentContainer = parent as IPluginContainer;
+            if (parentContainer != null)
             {
-                foreach (Guid objectId in pluginContainerChild)
+                foreach (Guid objectId in parentContainer)
                 {
                     if (objectId == childId)
                     {
@@ -818,8 +816,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             if (viewType == ViewType.GraphicsViewer.ToString())
             {
                 ExternalSettings es = objectSettings.GetExternalSettings(viewId);
-                ViewType vt = (ViewType)Enum.Parse(typeof(ViewType), viewType);
-
             }
         }
 
@@ -910,8 +906,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             {
                 pgs.GeneralInfoPage.panel2.Visible = false;
             }
-            PageGeneralDetails pagePageGeneralDetails =
-                (PageGeneralDetails)objSettings.Pages[StringKey.Path_General_Details];
             PageGeneralStatisticsGeneral pageGeneralStatistics =
                                                                        (PageGeneralStatisticsGeneral)objSettings.Pages[StringKey.Path_GeneralStatisticsGeneral];
             if (pageGeneralStatistics != null)
@@ -977,29 +971,29 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 
         private void InitColorSettings(ObjectSettings objectSettings, PropertyTable s4v, string path)
         {
-            SettingsColor colorSettign = new SettingsColor();
+            SettingsColor colorSettings = new SettingsColor();
             // The color settings' own path is prefixed with the given path. With "/Style", for
             // example, the key becomes "/Style" followed by the settings' default path.
-            colorSettign.Path = path + colorSettign.Path;
-            s4v.Properties.Add(new PropertySpec(colorSettign.Path, colorSettign.GetType(), "Style", "Color"));
+            colorSettings.Path = path + colorSettings.Path;
+            s4v.Properties.Add(new PropertySpec(colorSettings.Path, colorSettings.GetType(), "Style", "Color"));
 
-            colorSettign[StringKey.Attribute] = 0;
-            colorSettign[StringKey.Category] = "Elevation";
-            colorSettign[StringKey.GlobalTemplate] = false;
-            colorSettign[StringKey.Stretched] = true;
-            colorSettign[StringKey.NumOfClass] = 7;
+            colorSettings[StringKey.Attribute] = 0;
+            colorSettings[StringKey.Category] = "Elevation";
+            colorSettings[StringKey.GlobalTemplate] = false;
+            colorSettings[StringKey.Stretched] = true;
+            colorSettings[StringKey.NumOfClass] = 7;
 
             SortedList<string, ColorTemplate> colorTable = ServiceManager.Services.Get<RenderService>().ColorTemplates;
             // The class count comes from the Elevation color template, and it replaces the 7 set
             // above. If the template has 10 classes, for example, then 10 colors and 10
             // breakpoints are interpolated.
-            int numberOfClass = colorTable[colorSettign[StringKey.Category].ToString()].NumberOfClass;
-            colorSettign[StringKey.NumOfClass] = numberOfClass;
+            int numberOfClass = colorTable[colorSettings[StringKey.Category].ToString()].NumberOfClass;
+            colorSettings[StringKey.NumOfClass] = numberOfClass;
             Color[] colorArray = new Color[numberOfClass];
             float[] ds = new float[numberOfClass];
-            colorTable[colorSettign[StringKey.Category].ToString()].InterpolateColors(ref ds, ref colorArray, (int)colorSettign[StringKey.NumOfClass]);
-            colorSettign[StringKey.ColorTable] = colorArray;
-            s4v[colorSettign.Path] = colorSettign;
+            colorTable[colorSettings[StringKey.Category].ToString()].InterpolateColors(ref ds, ref colorArray, (int)colorSettings[StringKey.NumOfClass]);
+            colorSettings[StringKey.ColorTable] = colorArray;
+            s4v[colorSettings.Path] = colorSettings;
         }
 
         private void InitColorLegendSettings(ObjectSettings objectSettings, PropertyTable s4v, string path)
@@ -1124,7 +1118,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 
         public void ClearCollection()
         {
-            IPluginManager pm = Container.GetService<IPluginManager>();
             // The loop runs from the last index down, so removing an item does not shift the
             // indexes that are still to be visited. Each item is expected to wrap an
             // ObservationsDataPlugin.
