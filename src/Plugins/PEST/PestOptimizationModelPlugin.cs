@@ -977,7 +977,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         {
             SettingsColor settingsColor = new SettingsColor();
             settingsColor.Path = path + settingsColor.Path;
-            ((PropertyBag)s4v).Properties.Add(
+            s4v.Properties.Add(
                 new PropertySpec(settingsColor.Path, settingsColor.GetType(), "Style", "Color"));
             settingsColor[StringKey.Attribute] = 0;
             settingsColor[StringKey.Category] = "Elevation";
@@ -1005,7 +1005,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         {
             SettingsGridColorLegend legend = new SettingsGridColorLegend();
             legend.Path = path + legend.Path;
-            ((PropertyBag)s4v).Properties.Add(
+            s4v.Properties.Add(
                 new PropertySpec(legend.Path, legend.GetType(), "Style", "Legend"));
             legend[StringKey.Color] = Color.White;
             legend[StringKey.Size] = 12;
@@ -1023,7 +1023,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         {
             SettingsGridIsolines isolines = new SettingsGridIsolines();
             isolines.Path = path + "/Isolines";
-            ((PropertyBag)s4v).Properties.Add(
+            s4v.Properties.Add(
                 new PropertySpec(isolines.Path, isolines.GetType(), "Style", "Isolines"));
 
             isolines[StringKey.ShowAllOption] = false;
