@@ -393,8 +393,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
         [Transactional(TransactionalTypes.TransactionScope)]
         protected override void DataPortal_Insert()
         {
-            IUnityContainer cnt = Container.ProjectContainer;
-
             // Insert and update are the same operation, because DataPortal_Update delegates here.
             // Children are updated after this object has been written.
             Persistence.Instance.DoInsertUpdate("", this, null);
@@ -771,7 +769,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 {
                     s4v = new Settings4Viewer();
                     settings.RegisterSettings(viewId, s4v, "Style", "Viewer Dependent Settings");
-                    String path = StringKey.Path_Style;
                 }
                 InitViewerSettingsGuiTemplate(settings);
                 RegisterExternalSettingsPageControls(viewId, viewType);
@@ -797,8 +794,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 
             if (viewType == ViewType.Viewer.ToString())
             {
-                ExternalSettings external = objectSettings.GetExternalSettings(viewId);
-                ViewType vType = (ViewType)Enum.Parse(typeof(ViewType), viewType);
             }
             else if (viewType == ViewType.Local.ToString())
             {
@@ -905,7 +900,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
             {
                 statPg.GeneralInfoPage.panel2.Visible = false;
             }
-            PageGeneralDetails details = (PageGeneralDetails)objSettings.Pages[StringKey.Path_General_Details];
 
             PageGeneralStatisticsGeneral statPgG = (PageGeneralStatisticsGeneral)objSettings.Pages[StringKey.Path_GeneralStatisticsGeneral];
             if (statPgG != null)
