@@ -271,7 +271,7 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		/// </summary>
 		private void ClearViewerSettingsGuiTemplate(ObjectSettings settings)
 		{
-			GuiTemplate t = settings.GuiTemplate as GuiTemplate;
+			GuiTemplate t = settings.GuiTemplate;
 
 			if (t == null)
 			{

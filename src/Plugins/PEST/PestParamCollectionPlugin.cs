@@ -743,12 +743,12 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		{
 			// The data template is created first when missing, so the viewer node always has a
 			// tree to attach to.
-			GuiTemplate guiTemplate = settings.GuiTemplate as GuiTemplate;
+			GuiTemplate guiTemplate = settings.GuiTemplate;
 
 			if (guiTemplate == null)
 			{
 				InitDataSettingsGuiTemplate(settings);
-				guiTemplate = settings.GuiTemplate as GuiTemplate;
+				guiTemplate = settings.GuiTemplate;
 			}
 
 			// An existing Style branch is removed before a new viewer node is added, so repeated
