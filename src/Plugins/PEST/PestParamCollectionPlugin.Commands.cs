@@ -59,7 +59,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                     }
 
                     IPilotPoint p = (IPilotPoint)eventArg.GetAttribute(Event_Attr_List.PestPilotPointData);
-                    bool update = false;
                     // For each parameter type named by the pilot point, a new parameter is created
                     // only when no parameter in the collection already has that ParamType. If the
                     // same name appears twice in p.Parameters, the second match finds the

@@ -230,7 +230,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		[Transactional(TransactionalTypes.TransactionScope)]
 		protected override void DataPortal_Insert()
 		{
-			IUnityContainer ini = Container.ProjectContainer;
 			Persistence.Instance.DoInsertUpdate("", this, null);
 			FieldManager.UpdateChildren(this);
 		}

@@ -178,8 +178,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		public void Command(IEvent eventArg)
 		{
 			// filter the event and do the job
-			Event_Type evt = eventArg.Type;
-
             DoCommand(eventArg);
         }
 
@@ -417,9 +415,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 				ServiceManager.Services.Get<SettingsService>().Store.GetObject(m_id);
 			if (viewType == ViewType.Viewer.ToString())
 			{
-				ExternalSettings es = objectSettings.GetExternalSettings(viewId);
-
-				ViewType v = (ViewType)Enum.Parse(typeof(ViewType), viewType);
 			}
 			else if (viewType == ViewType.Map.ToString())
 			{
@@ -532,8 +527,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 			{
 				prpStatistics.GeneralInfoPage.panel2.Visible = false;
 			}
-
-			PageGeneralDetails prpDetails = (PageGeneralDetails)objSettings.Pages[StringKey.Path_General_Details];
 
 			PageGeneralStatisticsGeneral prpStatisticsGeneral = (PageGeneralStatisticsGeneral)objSettings.Pages[StringKey.Path_GeneralStatisticsGeneral];
 			if (prpStatisticsGeneral != null)
