@@ -166,15 +166,15 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
                 return container.Resolve<PestParamCollectionPlugin>("PestParamCollectionPlugin");
             }
 
-            PestParamCollectionPlugin rZone = container.Resolve<PestParamCollectionPlugin>();
-            container.BuildUp(rZone, "Eager");
+            PestParamCollectionPlugin plugin = container.Resolve<PestParamCollectionPlugin>();
+            container.BuildUp(plugin, "Eager");
 
             if (container.Parent != null) // prevent caching in the projecs container
             {
-                container.RegisterInstance("PestParamCollectionPlugin", rZone);
+                container.RegisterInstance("PestParamCollectionPlugin", plugin);
             }
 
-            return rZone;
+            return plugin;
         }
 
         public static void RegisterAutoFactory(IUnityContainer container)

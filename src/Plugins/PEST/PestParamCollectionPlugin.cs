@@ -161,9 +161,9 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		/// </summary>
 		public void Deactivate()
 		{
-			ObjectSettings newData =
+			ObjectSettings objectSettings =
 				ServiceManager.Services.Get<SettingsService>().Store.GetObject(m_id);
-			ClearViewerSettingsGuiTemplate(newData);
+			ClearViewerSettingsGuiTemplate(objectSettings);
 		}
 
 		/// <summary>
@@ -377,12 +377,12 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 
 			if (viewType == ViewType.Viewer.ToString())
 			{
-				Settings4Viewer s_4 = (Settings4Viewer)es.Value["/Style"];
+				Settings4Viewer s4v = (Settings4Viewer)es.Value["/Style"];
 
-				if (s_4 == null)
+				if (s4v == null)
 				{
-					s_4 = new Settings4Viewer();
-					objectSettings.RegisterSettings(viewId, s_4, "Style", "Viewer Dependent Settings");
+					s4v = new Settings4Viewer();
+					objectSettings.RegisterSettings(viewId, s4v, "Style", "Viewer Dependent Settings");
 				}
 
 				InitViewerSettingsGuiTemplate(objectSettings);
@@ -450,10 +450,10 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 				m_serializationMode = SerializationMode.Binary;
 				Save();
 			}
-			catch (SerializationException SEe)
+			catch (SerializationException ex)
 			{
 				throw new InternalException(Exceptions.InternalException.Errors.PluginCollectionSerialize,
-					"Error serializing PestParamCollectionPlugin!", SEe);
+					"Error serializing PestParamCollectionPlugin!", ex);
 			}
 			finally
 			{
@@ -594,8 +594,8 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 			guiTemplate.Add(general, AquaModResourceManager.GetResString("DataSettings_InfoNode"), "/Info");
 			guiTemplate.Add(general, AquaModResourceManager.GetResString("DataSettings_DetailsNode"), "/Details");
 
-            TNode GrandParentNode = guiTemplate.Add(general, AquaModResourceManager.GetResString("DataSettings_StatisticsNode"), "/Statistics");
-			guiTemplate.Add(GrandParentNode, AquaModResourceManager.GetResString("DataSettings_GeneralNode"), "/General");
+            TNode statisticsNode = guiTemplate.Add(general, AquaModResourceManager.GetResString("DataSettings_StatisticsNode"), "/Statistics");
+			guiTemplate.Add(statisticsNode, AquaModResourceManager.GetResString("DataSettings_GeneralNode"), "/General");
 
 			settings.GuiTemplate = guiTemplate;
 		}
