@@ -161,9 +161,9 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		/// </summary>
 		public void Deactivate()
 		{
-			ObjectSettings newData =
+			ObjectSettings objectSettings =
 				ServiceManager.Services.Get<SettingsService>().Store.GetObject(m_id);
-			ClearViewerSettingsGuiTemplate(newData);
+			ClearViewerSettingsGuiTemplate(objectSettings);
 		}
 
 		/// <summary>
@@ -178,8 +178,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		public void Command(IEvent eventArg)
 		{
 			// filter the event and do the job
-			Event_Type evt = eventArg.Type;
-
             DoCommand(eventArg);
         }
 
@@ -379,12 +377,12 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 
 			if (viewType == ViewType.Viewer.ToString())
 			{
-				Settings4Viewer s_4 = (Settings4Viewer)es.Value["/Style"];
+				Settings4Viewer s4v = (Settings4Viewer)es.Value["/Style"];
 
-				if (s_4 == null)
+				if (s4v == null)
 				{
-					s_4 = new Settings4Viewer();
-					objectSettings.RegisterSettings(viewId, s_4, "Style", "Viewer Dependent Settings");
+					s4v = new Settings4Viewer();
+					objectSettings.RegisterSettings(viewId, s4v, "Style", "Viewer Dependent Settings");
 				}
 
 				InitViewerSettingsGuiTemplate(objectSettings);
@@ -417,9 +415,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 				ServiceManager.Services.Get<SettingsService>().Store.GetObject(m_id);
 			if (viewType == ViewType.Viewer.ToString())
 			{
-				ExternalSettings es = objectSettings.GetExternalSettings(viewId);
-
-				ViewType v = (ViewType)Enum.Parse(typeof(ViewType), viewType);
 			}
 			else if (viewType == ViewType.Map.ToString())
 			{
@@ -455,10 +450,10 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 				m_serializationMode = SerializationMode.Binary;
 				Save();
 			}
-			catch (SerializationException SEe)
+			catch (SerializationException ex)
 			{
 				throw new InternalException(Exceptions.InternalException.Errors.PluginCollectionSerialize,
-					"Error serializing PestParamCollectionPlugin!", SEe);
+					"Error serializing PestParamCollectionPlugin!", ex);
 			}
 			finally
 			{
@@ -533,8 +528,6 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 				prpStatistics.GeneralInfoPage.panel2.Visible = false;
 			}
 
-			PageGeneralDetails prpDetails = (PageGeneralDetails)objSettings.Pages[StringKey.Path_General_Details];
-
 			PageGeneralStatisticsGeneral prpStatisticsGeneral = (PageGeneralStatisticsGeneral)objSettings.Pages[StringKey.Path_GeneralStatisticsGeneral];
 			if (prpStatisticsGeneral != null)
 			{
@@ -601,8 +594,8 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 			guiTemplate.Add(general, AquaModResourceManager.GetResString("DataSettings_InfoNode"), "/Info");
 			guiTemplate.Add(general, AquaModResourceManager.GetResString("DataSettings_DetailsNode"), "/Details");
 
-            TNode GrandParentNode = guiTemplate.Add(general, AquaModResourceManager.GetResString("DataSettings_StatisticsNode"), "/Statistics");
-			guiTemplate.Add(GrandParentNode, AquaModResourceManager.GetResString("DataSettings_GeneralNode"), "/General");
+            TNode statisticsNode = guiTemplate.Add(general, AquaModResourceManager.GetResString("DataSettings_StatisticsNode"), "/Statistics");
+			guiTemplate.Add(statisticsNode, AquaModResourceManager.GetResString("DataSettings_GeneralNode"), "/General");
 
 			settings.GuiTemplate = guiTemplate;
 		}
@@ -743,12 +736,12 @@ namespace Velroren.Welnenex.AquaMod.Business.Plugins.PEST
 		{
 			// The data template is created first when missing, so the viewer node always has a
 			// tree to attach to.
-			GuiTemplate guiTemplate = settings.GuiTemplate as GuiTemplate;
+			GuiTemplate guiTemplate = settings.GuiTemplate;
 
 			if (guiTemplate == null)
 			{
 				InitDataSettingsGuiTemplate(settings);
-				guiTemplate = settings.GuiTemplate as GuiTemplate;
+				guiTemplate = settings.GuiTemplate;
 			}
 
 			// An existing Style branch is removed before a new viewer node is added, so repeated
