@@ -435,7 +435,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                         String.Format("Head{0}", length)}
                     );
                     ICellCenteredGrid nuGrid = GetCellCenteredGrid(NumericalGridId);
-                    foreach (object obj in ObervationPoints)
+                    foreach (object obj in ObservationPoints)
                     {
                         IIdentifiable id = obj as IIdentifiable;
                         IObservationPoint obspt = obj as IObservationPoint;
@@ -611,7 +611,7 @@ namespace Velroren.Welnenex.AquaMod.Business.PEST
                 m_IsPESTGroup = value;
             }
         }
-        public List<object> ObervationPoints
+        public List<object> ObservationPoints
         {
             get
             {

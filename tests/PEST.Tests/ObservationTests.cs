@@ -59,7 +59,7 @@ namespace PEST.Tests
 
             Assert.True(group.LoadFromCSV(sheet, 0));
 
-            Assert.Equal(new[] { "A", "B", "A" }, group.ObervationPoints.Cast<ObservationPoint>().Select(p => p.Caption));
+            Assert.Equal(new[] { "A", "B", "A" }, group.ObservationPoints.Cast<ObservationPoint>().Select(p => p.Caption));
             ObservationPoint first = (ObservationPoint)group.GetObservationPointByIndex(0);
             Assert.Equal(new[] { 1.0, 2.0, 3.0, 2.0 }, new[] { first.X, first.Y, first.Z, (double)first.ObservationCount });
         }
@@ -146,7 +146,7 @@ namespace PEST.Tests
 
             group.RemapOnSubgrid(null, subGrid, null, null);
 
-            Assert.Equal(new[] { "W1" }, group.ObervationPoints.Cast<ObservationPoint>().Select(p => p.Caption));
+            Assert.Equal(new[] { "W1" }, group.ObservationPoints.Cast<ObservationPoint>().Select(p => p.Caption));
         }
 
         [Fact]
